@@ -1,0 +1,9 @@
+namespace CustomInstall
+{
+    /// <summary>
+    /// Has no members, and nothing in these files refers to it.
+    /// </summary>
+    public class EmptyPlaceholder
+    {
+    }
+}

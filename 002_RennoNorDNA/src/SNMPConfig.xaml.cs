@@ -1,0 +1,172 @@
+using System;
+using System.Windows;
+using RennoNor.DNA.ViewModel;
+using RennoNor.DNA.Common;
+using System.Windows.Controls;
+using RennoNor.DNA.Animations;
+using RennoNor.DNA.DNALib;
+
+namespace RennoNor.DNA
+{
+    /// <summary>
+    /// SNMPConfig.xaml 的交互逻辑
+    /// </summary>
+    public partial class SNMPConfig : Window
+    {
+        /// <summary>
+        /// Started by confirm and stopped by timeout or closing; after 30 seconds it resets the
+        /// form.
+        /// </summary>
+        System.Timers.Timer OutTimeTimer = new System.Timers.Timer();
+        private readonly SNMPWizardViewModel _basicWizardViewModel;
+        public SNMPConfig()
+        {
+            InitializeComponent();
+            this.KeyDown+=new System.Windows.Input.KeyEventHandler(SNMPConfig_KeyUp);
+            _basicWizardViewModel = new SNMPWizardViewModel();
+            var selectedInfo = DDPDeviceCaches.Single.GetSelectedDevice();
+            // Subscribed before GetSNMPConfig is called, so a reply raised during that call is not
+            // missed.
+            LibManager.mSingle.ShowSNMPConfigurationEvent += new ShowSNMPConfigurationEventHandler(mSingle_ShowSNMPConfigurationEvent);
+            foreach (var item in selectedInfo)
+            {
+                LibManager.mSingle.GetSNMPConfig(item);
+                Execution_Status_Result info = new Execution_Status_Result(item.DeviceMAC, item.DeviceIP, item.ModelName, item.SerialNumber, item.IsDDPSupported, item.DDPVersion, item.DDPSubVersion);
+                info.CopyFunctions(item.OptionFunction);
+                _basicWizardViewModel.BasicConfig.ExecuteList.Add(info);
+            }
+
+            _basicWizardViewModel.RequestClose += _basiWizardViewModel_RequestClose;
+            _basicWizardViewModel.RequestConfirm += _basicWizardViewModel_RequestConfirm;
+            DataContext = _basicWizardViewModel;
+            LibManager.mSingle.ShowSettingResultEvent += new ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
+        }
+
+        void mSingle_ShowSNMPConfigurationEvent(string mac, SNMPViewInfo snmp)
+        {
+            Action<string, SNMPViewInfo> action = delegate(string _mac, SNMPViewInfo _snmp)
+            {
+                if (_basicWizardViewModel.BasicConfig != null)
+                {
+                    // Read values are applied only when one device is selected, since several
+                    // devices could report different states.
+                    if(_basicWizardViewModel.BasicConfig.ExecuteList.Count  == 1)
+                    {
+                        _basicWizardViewModel.BasicConfig.SNMPState = _snmp.SNMPState;
+                    }
+                }
+            };
+            // The library raises this event off the UI thread, so the update is marshalled to the
+            // dispatcher before touching bound data.
+            this.Dispatcher.Invoke(action, mac, snmp);
+        }
+
+        #region Methods
+        void _basicWizardViewModel_RequestConfirm(object sender, EventArgs e)
+        {
+            OutTimeTimer.Interval = 30 * 1000; //毫秒
+            // Each confirm adds another handler; the timeout handler removes only one, so repeated
+            // confirms can leave extra handlers attached.
+            OutTimeTimer.Elapsed += OutTimeTimer_Elapsed;
+            OutTimeTimer.Enabled = true;
+        }
+
+        void OutTimeTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        {
+            Action action = delegate()
+            {
+                // Detached and stopped first, so the reset runs once per handler instead of again
+                // every interval.
+                OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
+                OutTimeTimer.Stop();
+                _basicWizardViewModel.BasicConfig.SimpleReset();
+            };
+            this.Dispatcher.Invoke(action);
+        }
+
+        void SNMPConfig_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+            if (e.Key == System.Windows.Input.Key.Escape) this.Close();
+        }
+
+        void mSingle_ShowSettingResultEvent(Execution_Status_Result result)
+        {
+            Action<Execution_Status_Result> action = delegate(Execution_Status_Result info)
+            {
+                // Results for other commands share this event and are ignored.
+                if (info.Command == OPCodeType.SNMPConfiguration)
+                {
+                    _basicWizardViewModel.BasicConfig.ResetExecuteResult(info);
+                }
+            };
+            this.Dispatcher.Invoke(action, result);
+        }
+
+        private void _basiWizardViewModel_RequestClose(object sender, EventArgs e)
+        {
+            Action action = delegate()
+            {
+                Close();
+            };
+            Dispatcher.Invoke(action);
+        }
+
+        private void Border_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            if (e.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
+            {
+                DragMove();
+            }
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // Closing asks for confirmation only on the last page while any device is still
+            // executing; Cancel keeps the window open.
+            if (_basicWizardViewModel.IsOnLastPage)
+            {
+                if (_basicWizardViewModel.BasicConfig != null)
+                {
+                    if(_basicWizardViewModel.BasicConfig.ExecuteList != null)
+                    {
+                        bool send = true;
+                        foreach (var item in _basicWizardViewModel.BasicConfig.ExecuteList)
+                        {
+                            if (item.IsExecuting)
+                            {
+                                send = false;
+                            }
+                        }
+
+                        if (!send)
+                        {
+                            MessageWindow mw = new MessageWindow(this);
+                            mw.ShowWind(Application.Current.FindResource("Message_Inform").ToString().ToString(), Application.Current.FindResource("Message_InformTitle").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                            if (mw.result != MessageBoxResult.OK)
+                            {
+                                e.Cancel = true;
+                                return;
+                            }
+                        }
+                    }
+                }
+            }
+            // Unsubscribing from the LibManager singleton stops it from calling into this closed
+            // window. The new delegates match the subscribed ones because they wrap the same
+            // method and instance.
+            this.KeyDown -= SNMPConfig_KeyUp;
+            _basicWizardViewModel.RequestClose -= _basiWizardViewModel_RequestClose;
+            _basicWizardViewModel.RequestConfirm -= _basicWizardViewModel_RequestConfirm;
+            LibManager.mSingle.ShowSettingResultEvent -= new ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
+            LibManager.mSingle.ShowSNMPConfigurationEvent -= new ShowSNMPConfigurationEventHandler(mSingle_ShowSNMPConfigurationEvent);
+            if (OutTimeTimer != null)
+            {
+                OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
+                OutTimeTimer.Stop();
+            }
+        }
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,20 @@
+using RennoNor.DNA.Common;
+using System.Windows;
+
+namespace RennoNor.DNA.View
+{
+    public class NameRuleObject
+    {
+
+
+        public BackupNameRuleMode rulemode;
+
+        public override string ToString()
+        {
+            // Each BackupNameRuleMode name must be an application resource key; FindResource
+            // throws otherwise.
+            return Application.Current.FindResource(((BackupNameRuleMode)this.rulemode).ToString()).ToString();
+        }
+
+    }
+}
