@@ -4,7 +4,6 @@ using System.Linq;
 using RennoNor.DNA.Common;
 using System.Net;
 using System.Net.Sockets;
-using RennoNor.DNA.Common.Utility;
 using System.Threading;
 using System.Management;
 
@@ -725,6 +724,7 @@ namespace RennoNor.DNA.DNALib
         public SendThreadClass(UdpClient udp)
         {
             Client = udp;
+            ClientList.Add(udp);
             SendDataQueue = new Queue<KeyValuePair<IPEndPoint, byte[]>>();
         }
 

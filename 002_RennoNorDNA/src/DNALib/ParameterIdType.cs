@@ -60,6 +60,10 @@ namespace RennoNor.DNA.DNALib
         /// <summary>
         /// 129 and 255 lie outside the run of ordinary IDs and are kept apart from it.
         /// </summary>
+        EthernetNumber = 32,
+        FiberNumber = 33,
+        isShow = 34,
+        Not_Process_End = 35,
         FunctionBitmap = 129,
         ErrorString = 255
     };
