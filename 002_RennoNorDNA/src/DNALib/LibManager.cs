@@ -13,7 +13,7 @@ namespace RennoNor.DNA.DNALib
     /// The engine's front: starts and stops the servers, sends the jobs' commands and raises their
     /// results. Events are raised on pool threads.
     /// </summary>
-    public class LibManager
+    public partial class LibManager
     {
         private static LibManager m_single;
         public static LibManager mSingle
