@@ -9,6 +9,7 @@ using RennoNor.DNA.ViewModel;
 using RennoNor.DNA.Common;
 using System.Collections.ObjectModel;
 using System.Timers;
+using CheckUpdate;
 
 namespace RennoNor.DNA
 {
@@ -43,6 +44,7 @@ namespace RennoNor.DNA
             _asvWizardViewModel.RequestClose += new EventHandler(_asvWizardViewModel_RequestClose);
             _asvWizardViewModel.RequestConfirm += new EventHandler(_asvWizardViewModel_RequestConfirm);
             RennoNor.DNA.DNALib.LibManager.mSingle.ShowSettingResultEvent += new RennoNor.DNA.DNALib.ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
+            RennoNor.DNA.DNALib.LibManager.mSingle.ShowUserDefinMACAddressEvent += mSingle_ShowUserDefinMACAddressEvent;
             this.DataContext = _asvWizardViewModel;
         }
 
@@ -210,6 +212,7 @@ namespace RennoNor.DNA
             _asvWizardViewModel.RequestClose -= new EventHandler(_asvWizardViewModel_RequestClose);
             _asvWizardViewModel.RequestConfirm -= new EventHandler(_asvWizardViewModel_RequestConfirm);
             RennoNor.DNA.DNALib.LibManager.mSingle.ShowSettingResultEvent -= new RennoNor.DNA.DNALib.ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
+            RennoNor.DNA.DNALib.LibManager.mSingle.ShowUserDefinMACAddressEvent -= mSingle_ShowUserDefinMACAddressEvent;
             RennoNor.DNA.DNALib.LibManager.mSingle.ShowASVConfigurationEvent -= new RennoNor.DNA.DNALib.ShowASVConfigurationEventHandler
                 (mSingle_ShowASVConfigurationEvent);
             // Clears the template cache, which is shared by the whole process.

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using RennoNor.DNA.Common;
 using RennoNor.DNA.DNALib;
 using RennoNor.DNA.ViewModel;
+using CheckUpdate;
 
 namespace RennoNor.DNA
 {

@@ -3,8 +3,8 @@ using System.Windows;
 using RennoNor.DNA.ViewModel;
 using RennoNor.DNA.Common;
 using System.Windows.Controls;
-using RennoNor.DNA.Animations;
 using RennoNor.DNA.DNALib;
+using CheckUpdate;
 
 namespace RennoNor.DNA
 {

@@ -8,6 +8,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using TimerTimer = System.Timers.Timer;
+using CheckUpdate;
 namespace RennoNor.DNA {
     /// <summary>
     /// Interaction logic for SynchTimeWizardDialog.xaml

@@ -24,6 +24,15 @@ namespace CheckUpdate
             this.KeyDown += new KeyEventHandler(MessageWindow_KeyDown);
         }
 
+        /// <summary>
+        /// A message shown over owner (DNA.exe's dialogs).
+        /// </summary>
+        public MessageWindow(Window owner)
+            : this()
+        {
+            this.Owner = owner;
+        }
+
         private void MessageWindow_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)

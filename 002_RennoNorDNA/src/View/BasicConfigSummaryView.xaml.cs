@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using RennoNor.DNA.Common;
 using RennoNor.DNA.Converter;
-using RennoNor.DNA.LibResultParser;
 
 namespace RennoNor.DNA.View
 {

@@ -7,7 +7,7 @@ namespace RennoNor.DNA.View
     {
 
 
-        public BackupNameRuleMode rulemode;
+        public BackupNameRuleMode rulemode { get; set; }
 
         public override string ToString()
         {

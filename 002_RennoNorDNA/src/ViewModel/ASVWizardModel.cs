@@ -56,7 +56,7 @@ namespace RennoNor.DNA.ViewModel
                         {
                             foreach (var macItam in deviceTemp.Details)
                             {
-                                LibManager.mSingle.DelUserDefineMACList(device.DeviceMAC, device.DeviceIP, device.DDPVersion, device.SubVersion, new DDPAuthentication(param.UserName, param.Password), macItam);
+                                LibManager.mSingle.DelUserDefineMACList(device.DeviceMAC, device.DeviceIP, device.DDPVersion, device.DDPSubVersion, new DDPAuthentication(param.UserName, param.Password), macItam);
                             }
                         }
                     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using RennoNor.DNA.DNALib;
 using RennoNor.DNA.Common;
-using RennoNor.DNA.Utility;
 using RennoNor.DNA.View;
 using System.Collections.ObjectModel;
 using RennoNor.DNA.ViewModel;

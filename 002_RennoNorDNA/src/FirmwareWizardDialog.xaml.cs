@@ -1,0 +1,179 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Timers;
+using System.Windows;
+using System.Windows.Input;
+using CheckUpdate;
+using RennoNor.DNA.Common;
+using RennoNor.DNA.DNALib;
+using RennoNor.DNA.View;
+using RennoNor.DNA.ViewModel;
+
+namespace RennoNor.DNA
+{
+    /// <summary>
+    /// Firmware upgrade (J6, FirmwareWizardView) or configuration restore (J8,
+    /// ConfigRenewWizardView) of the selected devices; backup is ConfigBackupDialog.
+    /// </summary>
+    public partial class FirmwareWizardDialog : Window
+    {
+        private readonly FirmwareWizardViewModel _fwWizardViewModel;
+        private Timer OutTimeTimer = new Timer();
+
+        /// <param name="configType">FirmwareUpdate or ConfigRenew.</param>
+        public FirmwareWizardDialog(ConfigTypeMode configType)
+        {
+            InitializeComponent();
+
+            this.KeyDown += FirmwareWizardDialog_KeyDown;
+
+            _fwWizardViewModel = new FirmwareWizardViewModel();
+            _fwWizardViewModel.BasicConfig.ConfigType = configType;
+            if (configType == ConfigTypeMode.ConfigRenew)
+            {
+                // The restore pages choose no server: the first local address serves the files.
+                _fwWizardViewModel.BasicConfig.ServerIP = MyIPAddress.GetAllLocalAddresses().FirstOrDefault(o => !IPAddress.IsLoopback(o));
+                this.Content = new ConfigRenewWizardView();
+            }
+            else
+            {
+                this.Content = new FirmwareWizardView();
+            }
+            this.Title = Application.Current.FindResource(configType + "_Title").ToString();
+
+            Transfer.Single.OnTransfer += MyTransfer_OnTransfer;
+            foreach (var d in DDPDeviceCaches.Single.GetSelectedDevice())
+            {
+                var info = new ReplyStatusInfo(d.DeviceMAC, d.DeviceIP, d.ModelName, d.SerialNumber, d.IsDDPSupported, d.DDPVersion, d.DDPSubVersion);
+                info.CopyFunctions(d.OptionFunction);
+                info.IsTFTPError = false;
+                _fwWizardViewModel.BasicConfig.ExecuteList.Add(info);
+            }
+
+            _fwWizardViewModel.RequestClose += _fwWizardViewModel_RequestClose;
+            _fwWizardViewModel.RequestConfirm += _fwWizardViewModel_RequestConfirm;
+            LibManager.mSingle.ShowCommonConfigResultEvent += mSingle_ShowCommonConfigResultEvent;
+
+            DataContext = _fwWizardViewModel;
+        }
+
+        /// <summary>
+        /// A transfer's progress shows in its device's row, as in ConfigBackupDialog.
+        /// </summary>
+        private void MyTransfer_OnTransfer(object sender, CodePlex.JPMikkers.TFTP.TFTPTransferingEventArgs e)
+        {
+            Action<CodePlex.JPMikkers.TFTP.TFTPTransferingEventArgs> action = delegate(CodePlex.JPMikkers.TFTP.TFTPTransferingEventArgs transfer)
+            {
+                var item = _fwWizardViewModel.BasicConfig.ExecuteList.FirstOrDefault(o => o.DeviceIP.ToString() == transfer.Remoting.ToString());
+                if (item == null)
+                    return;
+                if (item.ReplyStatus != ReplyStatusMode.UnderProcessing)
+                    item.ReplyStatus = ReplyStatusMode.UnderProcessing;
+                if (transfer.TotalTransferBytes > 0)
+                {
+                    item.FailReason = string.Format("{0}%", (transfer.TransfersBytes * 100) / transfer.TotalTransferBytes);
+                    item.IsExecuting = item.IsExecuting;
+                }
+                if (transfer.TotalTransferBytes == transfer.TransfersBytes)
+                {
+                    item.IsTFTPError = false;
+                }
+            };
+            this.Dispatcher.BeginInvoke(action, e);
+        }
+
+        /// <summary>
+        /// After 30 s without an answer the rows still waiting time out; the first answer stops
+        /// the timer, since transfers take longer.
+        /// </summary>
+        private void _fwWizardViewModel_RequestConfirm(object sender, EventArgs e)
+        {
+            OutTimeTimer.Interval = 30 * 1000;
+            OutTimeTimer.Elapsed += OutTimeTimer_Elapsed;
+            OutTimeTimer.Enabled = true;
+        }
+
+        private void OutTimeTimer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            Action action = delegate
+            {
+                OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
+                OutTimeTimer.Stop();
+                _fwWizardViewModel.BasicConfig.SimpleReset();
+            };
+            this.Dispatcher.Invoke(action);
+        }
+
+        private void FirmwareWizardDialog_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape)
+            {
+                Close();
+            }
+        }
+
+        /// <summary>
+        /// Restore goes one device after another, as backup does: a completed device sends the
+        /// next one still waiting.
+        /// </summary>
+        private void mSingle_ShowCommonConfigResultEvent(ReplyStatusInfo result)
+        {
+            Action<ReplyStatusInfo> action = delegate(ReplyStatusInfo info)
+            {
+                CommonConfigParam param = _fwWizardViewModel.BasicConfig;
+                OPCodeType command = param.ConfigType == ConfigTypeMode.ConfigRenew ? OPCodeType.ConfigurationUpgrade : OPCodeType.FirmwareUpgrade;
+                if (info.Command != command)
+                    return;
+                OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
+                OutTimeTimer.Stop();
+                if (info.ReplyStatus != ReplyStatusMode.UnderProcessing)
+                {
+                    param.ResetExecuteResult(info);
+                }
+                if (command == OPCodeType.ConfigurationUpgrade && info.IsExecuting == ExecutionStatusMode.IsCompleted
+                    && param.ExecuteList.Any(o => o.IsExecuting == ExecutionStatusMode.NotExecuting))
+                {
+                    LibManager.mSingle.SendCommonConfig(param);
+                }
+            };
+            this.Dispatcher.Invoke(action, result);
+        }
+
+        private void _fwWizardViewModel_RequestClose(object sender, EventArgs e)
+        {
+            Action action = delegate
+            {
+                Close();
+            };
+            this.Dispatcher.Invoke(action);
+        }
+
+        /// <summary>
+        /// On the last page, while a device is not done, closing asks first; the handlers are
+        /// detached only when the window does close.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (_fwWizardViewModel.IsOnLastPage && _fwWizardViewModel.BasicConfig != null
+                && _fwWizardViewModel.BasicConfig.ExecuteList.Any(o => o.IsExecuting != ExecutionStatusMode.IsCompleted))
+            {
+                MessageWindow win = new MessageWindow(this);
+                win.ShowWind(Application.Current.FindResource("Message_Inform").ToString(), Application.Current.FindResource("Message_InformTitle").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                if (win.result != MessageBoxResult.OK)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+            }
+
+            this.KeyDown -= FirmwareWizardDialog_KeyDown;
+            Transfer.Single.OnTransfer -= MyTransfer_OnTransfer;
+            _fwWizardViewModel.RequestClose -= _fwWizardViewModel_RequestClose;
+            _fwWizardViewModel.RequestConfirm -= _fwWizardViewModel_RequestConfirm;
+            LibManager.mSingle.ShowCommonConfigResultEvent -= mSingle_ShowCommonConfigResultEvent;
+            OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
+            OutTimeTimer.Stop();
+        }
+    }
+}
