@@ -55,8 +55,9 @@ namespace RennoNor.DNA.DNALib
                 device.SerialNumber = info.Serialnumber;
                 device.DeviceIPV4 = info.DeviceIPaddress;
                 device.DeviceIPv6Address = info.DeviceIPv6address;
-                // A device that answers only over IPv6 is talked to over IPv6.
-                device.DeviceIP = header.Identifier == IdentifierType.IPv6Reply ? info.DeviceIPv6address : info.DeviceIPaddress;
+                // Devices that answer discovery over IPv6 as well are still talked to over IPv4;
+                // only one without an IPv4 address over IPv6.
+                device.DeviceIP = info.DeviceIPaddress.Equals(IPAddress.Any) ? info.DeviceIPv6address : info.DeviceIPaddress;
             }
             device.IsDDPSupported = true;
             device.DDPVersion = header.DDPVersion;
