@@ -115,6 +115,44 @@ namespace Tests
             Assert.False(wizard.MoveNextCommand.CanExecute(null));
         }
 
+        /// <summary>
+        /// Counts the sends instead of sending.
+        /// </summary>
+        private class CountingBasicWizard : BasicWizardViewModel
+        {
+            public int Sent;
+
+            public override void OnRequestSendParam()
+            {
+                Sent++;
+            }
+        }
+
+        [Fact]
+        public void BasicWizardRefusesNextWhileTheSettingsReportAnError()
+        {
+            DDPDeviceCaches.Single.DeviceList.Clear();
+            DDPDeviceInfo d = Select("00:AA:00:00:00:35", true, ProductTypeMode.Switch);
+            CountingBasicWizard wizard = new CountingBasicWizard();
+            Assert.False(wizard.IsCDP);
+            Assert.False(wizard.MoveNextCommand.CanExecute(null));
+            wizard.BasicConfig.ExecuteList.Add(new ASVExecution_StatusInfo(d.DeviceMAC, d.DeviceIP, d.ModelName, null, true, 2, "1.10"));
+
+            // A static address without the address: the page is valid but the settings are not.
+            Assert.True(wizard.MoveNextCommand.CanExecute(null));
+            wizard.MoveNextCommand.Execute(null);
+            Assert.IsType<BasicGeneralConfigViewModel>(wizard.CurrentPage);
+
+            wizard.BasicConfig.DeviceIPv4 = "10.99.0.60";
+            wizard.BasicConfig.SubnetMask = "255.255.255.0";
+            wizard.MoveNextCommand.Execute(null);
+            Assert.IsType<BasicConfigSummaryViewModel>(wizard.CurrentPage);
+            Assert.True(wizard.IsOnLastConfigPage);
+            wizard.MoveNextCommand.Execute(null);
+            Assert.IsType<BasicWaitResultViewModel>(wizard.CurrentPage);
+            Assert.Equal(1, wizard.Sent);
+        }
+
         [Fact]
         public void BasicWizardShowsTheCDPPagesForCDPDevicesAndChecksTheirSettings()
         {

@@ -68,6 +68,7 @@ namespace RennoNor.DNA
                 var item = _fwWizardViewModel.BasicConfig.ExecuteList.FirstOrDefault(o => o.DeviceIP.ToString() == transfer.Remoting.ToString());
                 if (item == null)
                     return;
+                StopTimer();
                 if (item.ReplyStatus != ReplyStatusMode.UnderProcessing)
                     item.ReplyStatus = ReplyStatusMode.UnderProcessing;
                 if (transfer.TotalTransferBytes > 0)
@@ -84,8 +85,8 @@ namespace RennoNor.DNA
         }
 
         /// <summary>
-        /// After 30 s without an answer the rows still waiting time out; the first answer stops
-        /// the timer, since transfers take longer.
+        /// After 30 s without an answer the rows still waiting time out; the first answer or
+        /// transfer stops the timer, since transfers take longer.
         /// </summary>
         private void _fwWizardViewModel_RequestConfirm(object sender, EventArgs e)
         {
@@ -98,11 +99,16 @@ namespace RennoNor.DNA
         {
             Action action = delegate
             {
-                OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
-                OutTimeTimer.Stop();
+                StopTimer();
                 _fwWizardViewModel.BasicConfig.SimpleReset();
             };
             this.Dispatcher.Invoke(action);
+        }
+
+        private void StopTimer()
+        {
+            OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
+            OutTimeTimer.Stop();
         }
 
         private void FirmwareWizardDialog_KeyDown(object sender, KeyEventArgs e)
@@ -114,27 +120,20 @@ namespace RennoNor.DNA
         }
 
         /// <summary>
-        /// Restore goes one device after another, as backup does: a completed device sends the
-        /// next one still waiting.
+        /// Only the results of this job count; an UnderProcessing result leaves its row as the
+        /// transfer shows it.
         /// </summary>
         private void mSingle_ShowCommonConfigResultEvent(ReplyStatusInfo result)
         {
             Action<ReplyStatusInfo> action = delegate(ReplyStatusInfo info)
             {
-                CommonConfigParam param = _fwWizardViewModel.BasicConfig;
-                OPCodeType command = param.ConfigType == ConfigTypeMode.ConfigRenew ? OPCodeType.ConfigurationUpgrade : OPCodeType.FirmwareUpgrade;
+                OPCodeType command = _fwWizardViewModel.BasicConfig.ConfigType == ConfigTypeMode.ConfigRenew ? OPCodeType.ConfigurationUpgrade : OPCodeType.FirmwareUpgrade;
                 if (info.Command != command)
                     return;
-                OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
-                OutTimeTimer.Stop();
+                StopTimer();
                 if (info.ReplyStatus != ReplyStatusMode.UnderProcessing)
                 {
-                    param.ResetExecuteResult(info);
-                }
-                if (command == OPCodeType.ConfigurationUpgrade && info.IsExecuting == ExecutionStatusMode.IsCompleted
-                    && param.ExecuteList.Any(o => o.IsExecuting == ExecutionStatusMode.NotExecuting))
-                {
-                    LibManager.mSingle.SendCommonConfig(param);
+                    _fwWizardViewModel.BasicConfig.ResetExecuteResult(info);
                 }
             };
             this.Dispatcher.Invoke(action, result);
@@ -172,8 +171,7 @@ namespace RennoNor.DNA
             _fwWizardViewModel.RequestClose -= _fwWizardViewModel_RequestClose;
             _fwWizardViewModel.RequestConfirm -= _fwWizardViewModel_RequestConfirm;
             LibManager.mSingle.ShowCommonConfigResultEvent -= mSingle_ShowCommonConfigResultEvent;
-            OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
-            OutTimeTimer.Stop();
+            StopTimer();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace RennoNor.DNA.ViewModel
     /// <summary>
     /// The user-defined MACs of a chosen switch as the template for all (reached only with
     /// UseTemplateFromDevice). On arrival each target switch's list is read into
-    /// AllASVTemplate; on leaving, the chosen one is copied into UserDefineMACList.
+    /// AllASVTemplate; on leaving, UserDefineMACList becomes a copy of the chosen one.
     /// </summary>
     public class ASVChooseTemplateViewModel : WizardPageViewModelBase<AutoSurveillanceVLAN>
     {
@@ -40,6 +40,9 @@ namespace RennoNor.DNA.ViewModel
                 return;
             if (IsCurrentPage)
             {
+                // Emptied first, so that ASVWizardDialog, which copies each list read into
+                // UserDefineMACList entry by entry, has nothing to copy into.
+                ConfigParam.UserDefineMACList.Clear();
                 Templates.Clear();
                 LibManager.mSingle.ShowUserDefinMACAddressEvent += mSingle_ShowUserDefinMACAddressEvent;
                 foreach (ASVExecution_StatusInfo device in ConfigParam.ExecuteList)
@@ -54,11 +57,14 @@ namespace RennoNor.DNA.ViewModel
                 ASVTemplateInfo template = Templates.FirstOrDefault(o => o.IsSelect);
                 if (template == null)
                     return;
-                // Slots past the template's entries are emptied.
-                for (int i = 0; i < ConfigParam.UserDefineMACList.Count; i++)
+                // Copies: the template's own entries are the ones deleted from its switch.
+                foreach (UserDefineMAC item in template.Details)
                 {
-                    ConfigParam.UserDefineMACList[i].Copy(i < template.Details.Count ? template.Details[i] : new UserDefineMAC());
+                    UserDefineMAC copy = new UserDefineMAC();
+                    copy.Copy(item);
+                    ConfigParam.UserDefineMACList.Add(copy);
                 }
+                SequencingService.SetCollectionSequence(ConfigParam.UserDefineMACList);
             }
         }
 
@@ -79,7 +85,7 @@ namespace RennoNor.DNA.ViewModel
     /// <summary>
     /// The ASV settings and user-defined MACs to set. With one target switch its present ASV
     /// settings are read in on arrival (ASVWizardDialog fills them in). Beside the settings'
-    /// Error, which the wizard checks, the state must be chosen and every MAC entry be valid.
+    /// Error (VLAN ID and MACs), which the wizard checks, the state must be chosen.
     /// </summary>
     public class ASVConfigViewModel : WizardPageViewModelBase<AutoSurveillanceVLAN>
     {
@@ -92,8 +98,7 @@ namespace RennoNor.DNA.ViewModel
 
         internal override bool IsValid()
         {
-            return ConfigParam.SurveillanceVLANState.HasValue
-                && ConfigParam.UserDefineMACList.All(o => string.IsNullOrEmpty(o.Error));
+            return ConfigParam.SurveillanceVLANState.HasValue;
         }
 
         protected override void OnPropertyChanged(string propertyName)

@@ -35,6 +35,9 @@ namespace RennoNor.DNA.ViewModel
             WizardPageViewModelBase<BasicConfigParam> summary;
             if (IsCDP)
             {
+                // The DDP address fields are not sent to CDP devices: with DHCP they may stay
+                // empty, so BasicConfig reports no Error.
+                BasicConfig.DHCP = 1;
                 general = new CDPBasicGeneralConfigViewModel(BasicConfig);
                 summary = new CDPBasicConfigSummaryViewModel(BasicConfig);
             }
