@@ -79,7 +79,7 @@ namespace Tests
                 Assert.Equal("8", v1.PortNumber);
                 Assert.Equal("1.10", v1.DDPSubVersion);
                 Assert.True(v1.OptionFunction.IsSupport(OPCodeType.GetDevicePortNumber));
-                Assert.False(v1.OptionFunction.IsSupportReboot);
+                Assert.True(v1.OptionFunction.IsSupportReboot);
 
                 DDPDeviceInfo v2 = engine.Device("00:11:22:33:44:02");
                 Assert.Equal(2, v2.DDPVersion);

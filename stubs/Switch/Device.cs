@@ -39,12 +39,13 @@ namespace StandInSwitch
     /// <summary>
     /// A device's settings. Fields may be changed at any time; the switch reads them when it answers.
     /// </summary>
-    public class Device
+    public partial class Device
     {
         /// <summary>
         /// Opcodes the stand-in answers for DDP devices; the default of SupportedFunctions.
         /// </summary>
-        public static readonly ushort[] DefaultDdpFunctions = { 0xA1, 0xA5, 0xD7, 0xE0, 0x200 };
+        public static readonly ushort[] DefaultDdpFunctions = { 0xA1, 0xA5, 0xD7, 0xE0, 0x200,
+            0xA2, 0xA4, 0xAB, 0xAC, 0xAD, 0x103, 0xD3, 0xD4, 0xD5, 0xD6, 0xDA, 0xDB, 0xE1, 0xE2, 0xE3 };
 
         public DeviceKind Kind = DeviceKind.DDPv2;
 

@@ -86,6 +86,8 @@ namespace StandInSwitch
             {
                 case CdpDiscoverRequest:
                     return CdpReply(device, request, CdpDiscoverResponse, CdpNoError, DiscoverRecords(device));
+                case CdpDiscoverSetRequest:
+                    return SetCdpBasicSettings(device, request);
 
                 default:
                     // Replies carry the request's opcode + 1 (1/2, 3/4, 0x0A/0x0B ...).

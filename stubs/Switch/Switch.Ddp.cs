@@ -137,6 +137,38 @@ namespace StandInSwitch
                     body.U8(device.AlertState);
                     return DdpReply(device, request, RetSuccess, body.ToArray());
 
+                case OpSetBasicInformation:
+                    return Command(device, request, true, SetBasicInformation);
+                case OpSetDeviceInformation:
+                    return Command(device, request, true, SetDeviceInformation);
+                case OpSetIPV4Address:
+                    return Command(device, request, true, SetIPv4Address);
+                case OpSetIPV6Address:
+                    return Command(device, request, true, SetIPv6Address);
+                case OpChangeIDAndPassword:
+                    return Command(device, request, true, ChangeIDAndPassword);
+                case OpReboot:
+                    // A DDP v1 device's reboot carries no authentication.
+                    return Command(device, request, device.Kind != DeviceKind.DDPv1, Reboot);
+                case OpResetToFactorySettings:
+                    return Command(device, request, true, ResetToFactorySettings);
+                case OpGetSystemDatetime:
+                    return DdpReply(device, request, RetSuccess, SystemDatetime(device));
+                case OpSetSystemDatetime:
+                    return Command(device, request, true, SetSystemDatetime);
+                case OpGetSNMPConfiguration:
+                    return DdpReply(device, request, RetSuccess, SNMPConfiguration(device));
+                case OpSNMPConfiguration:
+                    return Command(device, request, true, (d, data) => d.SNMPState = data[0]);
+                case OpGetASVConfiguration:
+                    return DdpReply(device, request, RetSuccess, ASVConfiguration(device));
+                case OpSetASVConfiguration:
+                    return Command(device, request, true, SetASVConfiguration);
+                case OpGetUserDefineMAC:
+                    return DdpReply(device, request, RetSuccess, UserDefinedMACs(device));
+                case OpUserDefineMAC:
+                    return Command(device, request, true, UserDefineMAC);
+
                 default:
                     return DdpReply(device, request, RetNotSupported, null);
             }

@@ -92,11 +92,34 @@ namespace RennoNor.DNA.Common
     }
 
     /// <summary>
-    /// Reboot and reset to factory: the seconds the device waits before it restarts.
+    /// Reboot, or reset to factory settings (the checkFactory box), for every device of
+    /// ExecuteList: DelayTime is the seconds the device waits before it restarts.
     /// </summary>
-    public class RebootParam
+    public class RebootParam : ExecuteParam<Execution_Status_Result>
     {
+        private string userName;
+        private string password;
+        private bool resetToFactory;
+
         public uint DelayTime { get; set; }
+
+        public string UserName
+        {
+            get { return userName; }
+            set { userName = value; OnPropertyChanged("UserName"); }
+        }
+
+        public string Password
+        {
+            get { return password; }
+            set { password = value; OnPropertyChanged("Password"); }
+        }
+
+        public bool ResetToFactory
+        {
+            get { return resetToFactory; }
+            set { resetToFactory = value; OnPropertyChanged("ResetToFactory"); }
+        }
     }
 
     /// <summary>
