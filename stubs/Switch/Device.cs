@@ -114,6 +114,15 @@ namespace StandInSwitch
         public byte[] FunctionBitmap = new byte[16];
 
         /// <summary>
+        /// The last firmware image the device received (null before any).
+        /// </summary>
+        public byte[] Firmware;
+        /// <summary>
+        /// The device's configuration file: sent on a backup, replaced on a restore.
+        /// </summary>
+        public byte[] Configuration = new byte[0];
+
+        /// <summary>
         /// The MAC as 6 bytes.
         /// </summary>
         public byte[] MacBytes

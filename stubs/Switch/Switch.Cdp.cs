@@ -87,6 +87,9 @@ namespace StandInSwitch
                 case CdpDiscoverRequest:
                     return CdpReply(device, request, CdpDiscoverResponse, CdpNoError, DiscoverRecords(device));
 
+                case CdpFwUpdateRequest:
+                    return AnswerFirmwareRequest(device, request);
+
                 default:
                     // Replies carry the request's opcode + 1 (1/2, 3/4, 0x0A/0x0B ...).
                     return CdpReply(device, request, (ushort)(request.OPCode + 1), CdpCommandError, null);

@@ -137,6 +137,11 @@ namespace StandInSwitch
                     body.U8(device.AlertState);
                     return DdpReply(device, request, RetSuccess, body.ToArray());
 
+                case OpFirmwareUpgrade:
+                case OpConfigurationBackup:
+                case OpConfigurationUpgrade:
+                    return AnswerFileCommand(device, request);
+
                 default:
                     return DdpReply(device, request, RetNotSupported, null);
             }

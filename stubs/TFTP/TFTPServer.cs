@@ -109,6 +109,8 @@ namespace CodePlex.JPMikkers.TFTP
                 if (_running)
                     return;
                 Socket socket = new Socket(_endpoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+                // A stand-in CDP device binds its own address and port 69 beside this server.
+                socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 try
                 {
                     socket.Bind(_endpoint);
