@@ -168,6 +168,10 @@ namespace StandInSwitch
                     return DdpReply(device, request, RetSuccess, UserDefinedMACs(device));
                 case OpUserDefineMAC:
                     return Command(device, request, true, UserDefineMAC);
+                case OpFirmwareUpgrade:
+                case OpConfigurationBackup:
+                case OpConfigurationUpgrade:
+                    return AnswerFileCommand(device, request);
 
                 default:
                     return DdpReply(device, request, RetNotSupported, null);
