@@ -45,7 +45,7 @@ namespace StandInSwitch
         /// Opcodes the stand-in answers for DDP devices; the default of SupportedFunctions.
         /// </summary>
         public static readonly ushort[] DefaultDdpFunctions = { 0xA1, 0xA5, 0xD7, 0xE0, 0x200,
-            0xA2, 0xA4, 0xAB, 0xAC, 0xAD, 0x103, 0xD3, 0xD4, 0xD5, 0xD6, 0xDA, 0xDB, 0xE1, 0xE2, 0xE3 };
+            0xA2, 0xA4, 0xAB, 0xAC, 0xAD, 0x100, 0x101, 0x102, 0x103, 0xD3, 0xD4, 0xD5, 0xD6, 0xDA, 0xDB, 0xE1, 0xE2, 0xE3 };
 
         public DeviceKind Kind = DeviceKind.DDPv2;
 
@@ -113,6 +113,15 @@ namespace StandInSwitch
         /// CDP FunctionBitmap, 16 bytes.
         /// </summary>
         public byte[] FunctionBitmap = new byte[16];
+
+        /// <summary>
+        /// The last firmware image the device received (null before any).
+        /// </summary>
+        public byte[] Firmware;
+        /// <summary>
+        /// The device's configuration file: sent on a backup, replaced on a restore.
+        /// </summary>
+        public byte[] Configuration = new byte[0];
 
         /// <summary>
         /// The MAC as 6 bytes.

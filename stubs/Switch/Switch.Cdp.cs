@@ -89,6 +89,9 @@ namespace StandInSwitch
                 case CdpDiscoverSetRequest:
                     return SetCdpBasicSettings(device, request);
 
+                case CdpFwUpdateRequest:
+                    return AnswerFirmwareRequest(device, request);
+
                 default:
                     // Replies carry the request's opcode + 1 (1/2, 3/4, 0x0A/0x0B ...).
                     return CdpReply(device, request, (ushort)(request.OPCode + 1), CdpCommandError, null);
