@@ -241,7 +241,7 @@ namespace Tests
                 Assert.Equal("cam", macs.Single().DescUserDefine);
 
                 // As the wizard does: the template's MACs are deleted, then the settings are sent.
-                Execution_Status_Result deleted = Results(1, () => LibManager.mSingle.DelUserDefineMACList(row.DeviceMAC, row.DeviceIP, row.DDPVersion, row.SubVersion, new DDPAuthentication("admin", "admin"), macs[0])).Single();
+                Execution_Status_Result deleted = Results(1, () => LibManager.mSingle.DelUserDefineMACList(row.DeviceMAC, row.DeviceIP, row.DDPVersion, row.DDPSubVersion, new DDPAuthentication("admin", "admin"), macs[0])).Single();
                 Assert.Equal(OPCodeType.UserDefineMAC, deleted.Command);
                 Assert.Empty(held.UserDefinedMACs);
 

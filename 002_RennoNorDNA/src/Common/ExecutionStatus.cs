@@ -144,14 +144,6 @@ namespace RennoNor.DNA.Common
         {
         }
 
-        /// <summary>
-        /// The DDP sub-version, as the ASV wizard reads it.
-        /// </summary>
-        public string SubVersion
-        {
-            get { return DDPSubVersion; }
-        }
-
         private ObservableCollection<Execution_Status> executeList = new ObservableCollection<Execution_Status>();
         public ObservableCollection<Execution_Status> ExecuteList
         {
