@@ -16,11 +16,9 @@ namespace CodePlex.JPMikkers.TFTP
     /// </summary>
     public class TFTPTransferingEventArgs : EventArgs
     {
-        public TFTPTransferingEventArgs(IPAddress remoting, string filename, bool isWrite, long transfersBytes, long totalTransferBytes)
+        public TFTPTransferingEventArgs(IPAddress remoting, long transfersBytes, long totalTransferBytes)
         {
             Remoting = remoting;
-            Filename = filename;
-            IsWrite = isWrite;
             TransfersBytes = transfersBytes;
             TotalTransferBytes = totalTransferBytes;
         }
@@ -29,16 +27,6 @@ namespace CodePlex.JPMikkers.TFTP
         /// The device; IPv4-mapped addresses are given as IPv4, and IPv6 ones without scope id.
         /// </summary>
         public IPAddress Remoting { get; private set; }
-
-        /// <summary>
-        /// The file name as the device sent it.
-        /// </summary>
-        public string Filename { get; private set; }
-
-        /// <summary>
-        /// True when the device sends the file (write request).
-        /// </summary>
-        public bool IsWrite { get; private set; }
 
         public long TransfersBytes { get; private set; }
 
@@ -50,7 +38,7 @@ namespace CodePlex.JPMikkers.TFTP
     /// replaced). Each transfer runs on its own socket and thread; a request from a remote port
     /// that already has a transfer running is ignored.
     /// </summary>
-    public class TFTPServer : IDisposable
+    public class TFTPServer
     {
         private const int BlockSize = 512;
         private const int RRQ = 1, WRQ = 2, DATA = 3, ACK = 4, ERROR = 5;
@@ -65,8 +53,6 @@ namespace CodePlex.JPMikkers.TFTP
         public TFTPServer(IPEndPoint endpoint)
         {
             _endpoint = endpoint;
-            Timeout = 2000;
-            Retries = 5;
         }
 
         /// <summary>
@@ -87,12 +73,12 @@ namespace CodePlex.JPMikkers.TFTP
         /// <summary>
         /// Milliseconds to wait for an answer before a packet is sent again.
         /// </summary>
-        public int Timeout { get; set; }
+        private const int Timeout = 2000;
 
         /// <summary>
         /// How many times a packet is sent before the transfer is given up.
         /// </summary>
-        public int Retries { get; set; }
+        private const int Retries = 5;
 
         public bool IsRunning
         {
@@ -144,11 +130,6 @@ namespace CodePlex.JPMikkers.TFTP
                 thread = _thread;
             }
             thread.Join(2000);
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         private void Listen()
@@ -275,7 +256,7 @@ namespace CodePlex.JPMikkers.TFTP
                     if (Exchange(socket, remote, packet, count + 4, ACK, block, reply) < 0)
                         return;
                     sent += count;
-                    Raise(remote, filename, false, sent, total);
+                    Raise(remote, sent, total);
                 }
                 while (count == BlockSize);
             }
@@ -316,7 +297,7 @@ namespace CodePlex.JPMikkers.TFTP
                     count = length - 4;
                     file.Write(reply, 4, count);
                     received += count;
-                    Raise(remote, filename, true, received, received);
+                    Raise(remote, received, received);
                 }
                 while (count == BlockSize);
                 file.Close();
@@ -388,7 +369,7 @@ namespace CodePlex.JPMikkers.TFTP
             }
         }
 
-        private void Raise(IPEndPoint remote, string filename, bool write, long bytes, long total)
+        private void Raise(IPEndPoint remote, long bytes, long total)
         {
             EventHandler<TFTPTransferingEventArgs> handler = OnTransfer;
             if (handler == null)
@@ -400,7 +381,7 @@ namespace CodePlex.JPMikkers.TFTP
                 ip = new IPAddress(ip.GetAddressBytes());
             try
             {
-                handler(this, new TFTPTransferingEventArgs(ip, filename, write, bytes, total));
+                handler(this, new TFTPTransferingEventArgs(ip, bytes, total));
             }
             catch (Exception)
             {

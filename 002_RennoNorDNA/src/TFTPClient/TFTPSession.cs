@@ -37,27 +37,19 @@ namespace TFTPClient
         public TFTPSession(TransferOptions options)
         {
             _options = options;
-            Port = 69;
-            Timeout = 3000;
-            Retries = 3;
         }
 
-        /// <summary>
-        /// Raised after each acknowledged block with the bytes sent so far and the file size.
-        /// </summary>
-        public event Action<TFTPSession, long, long> Progress;
-
-        public int Port { get; set; }
+        private const int Port = 69;
 
         /// <summary>
         /// Milliseconds to wait for an answer before a packet is sent again.
         /// </summary>
-        public int Timeout { get; set; }
+        private const int Timeout = 3000;
 
         /// <summary>
         /// How many times a packet is sent before the transfer is given up.
         /// </summary>
-        public int Retries { get; set; }
+        private const int Retries = 3;
 
         /// <summary>
         /// Why the last Put failed: the device's error text, "Timeout" or an exception message.
@@ -103,8 +95,6 @@ namespace TFTPClient
             if (!Exchange(socket, request, ref peer, true, block, reply))
                 return false;
 
-            long total = file.Length;
-            long sent = 0;
             byte[] data = new byte[BlockSize];
             while (true)
             {
@@ -121,10 +111,6 @@ namespace TFTPClient
                 }
                 if (!Exchange(socket, builder.Data(chunk, block[0], block[1]), ref peer, false, block, reply))
                     return false;
-                sent += count;
-                Action<TFTPSession, long, long> handler = Progress;
-                if (handler != null)
-                    handler(this, sent, total);
                 // A block shorter than 512 bytes, possibly empty, ends the transfer.
                 if (count < BlockSize)
                     return true;
