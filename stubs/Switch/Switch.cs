@@ -114,35 +114,6 @@ namespace StandInSwitch
             }
         }
 
-        public void ClearReceived()
-        {
-            lock (received)
-            {
-                received.Clear();
-            }
-        }
-
-        /// <summary>
-        /// Waits up to timeoutMs for a received request that matches; null when none came.
-        /// </summary>
-        public ReceivedRequest WaitForRequest(Predicate<ReceivedRequest> match, int timeoutMs)
-        {
-            DateTime end = System.DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            lock (received)
-            {
-                while (true)
-                {
-                    ReceivedRequest found = received.Find(match);
-                    int left = (int)(end - System.DateTime.UtcNow).TotalMilliseconds;
-                    if (found != null || left <= 0)
-                    {
-                        return found;
-                    }
-                    Monitor.Wait(received, left);
-                }
-            }
-        }
-
         /// <summary>
         /// Binds 0.0.0.0:62976, [::]:62976 (skipped if IPv6 is unavailable) and 0.0.0.0:64515 and
         /// starts the receive threads. Throws if an IPv4 port cannot be bound.
