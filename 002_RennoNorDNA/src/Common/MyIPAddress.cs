@@ -14,9 +14,13 @@ namespace RennoNor.DNA.Common
         {
         }
 
+        /// <summary>
+        /// An empty field (a page's address left blank, as with DHCP) is the unset address
+        /// 0.0.0.0.
+        /// </summary>
         public static new MyIPAddress Parse(string ip)
         {
-            return new MyIPAddress(IPAddress.Parse(ip).GetAddressBytes());
+            return new MyIPAddress(IPAddress.Parse(string.IsNullOrEmpty(ip) ? "0.0.0.0" : ip).GetAddressBytes());
         }
 
         /// <summary>
