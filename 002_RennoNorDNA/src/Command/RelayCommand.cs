@@ -64,9 +64,13 @@ namespace RennoNor.DNA.Command
             remove { CommandManager.RequerySuggested -= value; }
         }
 
+        /// <summary>
+        /// A parameter that is no T (a grid's new-item row passes its placeholder) is taken as
+        /// default(T).
+        /// </summary>
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute((T)parameter);
+            return _canExecute == null || _canExecute(parameter is T ? (T)parameter : default(T));
         }
 
         public void Execute(object parameter)
