@@ -100,7 +100,14 @@ namespace RennoNor.DNA.Common
         public int DHCP
         {
             get { return dhcp; }
-            set { dhcp = value; OnPropertyChanged("DHCP"); }
+            set
+            {
+                dhcp = value;
+                OnPropertyChanged("DHCP");
+                // Whether the address and mask may be empty depends on it: the page checks them again.
+                OnPropertyChanged("DeviceIPv4");
+                OnPropertyChanged("SubnetMask");
+            }
         }
 
         public string DeviceIPv4
