@@ -91,15 +91,28 @@ namespace Tests
                 snmp.ExecuteList.Add(Row<Execution_Status_Result>(engine, V2));
                 BasicConfigParam basic = new BasicConfigParam { CDPConfig = CdpConfig("wrong") };
                 basic.ExecuteList.Add(Row<ASVExecution_StatusInfo>(engine, Cdp));
+                // A mixed selection: the DDP pages fill no CDPConfig, so its CDP row gets nothing,
+                // even when CDPConfig holds settings the device would take.
+                BasicConfigParam mixed = Basic(engine, V1, "10.99.0.14", "core-v1");
+                mixed.Password = "wrong";
+                mixed.CDPConfig = CdpConfig("admin");
+                mixed.ExecuteList.Add(Row<ASVExecution_StatusInfo>(engine, Cdp));
 
-                List<Execution_Status_Result> results = Results(2, () =>
+                List<Execution_Status_Result> results = Results(3, () =>
                 {
                     LibManager.mSingle.SendSNMPConfig(snmp);
                     LibManager.mSingle.SendBasicConfig(basic);
+                    LibManager.mSingle.SendBasicConfig(mixed);
                 });
 
-                // DDP: failed authorization; CDP: PasswordError.
-                Assert.All(results, o => Assert.Equal(2, o.RectCode));
+                // DDP: failed authorization; CDP: PasswordError, as -4 with the status in Extension.
+                Assert.All(results.Where(o => o.IsDDPSupported), o => Assert.Equal(2, o.RectCode));
+                Execution_Status_Result refused = results.Single(o => !o.IsDDPSupported);
+                Assert.Equal(-4, refused.RectCode);
+                Assert.Equal((ushort)CDPStatusType.PasswordError, refused.Extension);
+                Execution_Status skipped = mixed.ExecuteList[1].ExecuteList.Single();
+                Assert.False(skipped.IsExecuting);
+                Assert.Equal((ushort)CDPStatusType.CommandError, skipped.Extension);
                 Assert.Equal(0, Held(engine, V2).SNMPState);
                 Assert.Equal("switch-cdp", Held(engine, Cdp).SystemName);
             }

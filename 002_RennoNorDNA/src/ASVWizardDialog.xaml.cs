@@ -44,7 +44,6 @@ namespace RennoNor.DNA
             _asvWizardViewModel.RequestClose += new EventHandler(_asvWizardViewModel_RequestClose);
             _asvWizardViewModel.RequestConfirm += new EventHandler(_asvWizardViewModel_RequestConfirm);
             RennoNor.DNA.DNALib.LibManager.mSingle.ShowSettingResultEvent += new RennoNor.DNA.DNALib.ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
-            RennoNor.DNA.DNALib.LibManager.mSingle.ShowUserDefinMACAddressEvent += mSingle_ShowUserDefinMACAddressEvent;
             this.DataContext = _asvWizardViewModel;
         }
 
@@ -212,7 +211,6 @@ namespace RennoNor.DNA
             _asvWizardViewModel.RequestClose -= new EventHandler(_asvWizardViewModel_RequestClose);
             _asvWizardViewModel.RequestConfirm -= new EventHandler(_asvWizardViewModel_RequestConfirm);
             RennoNor.DNA.DNALib.LibManager.mSingle.ShowSettingResultEvent -= new RennoNor.DNA.DNALib.ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
-            RennoNor.DNA.DNALib.LibManager.mSingle.ShowUserDefinMACAddressEvent -= mSingle_ShowUserDefinMACAddressEvent;
             RennoNor.DNA.DNALib.LibManager.mSingle.ShowASVConfigurationEvent -= new RennoNor.DNA.DNALib.ShowASVConfigurationEventHandler
                 (mSingle_ShowASVConfigurationEvent);
             // Clears the template cache, which is shared by the whole process.

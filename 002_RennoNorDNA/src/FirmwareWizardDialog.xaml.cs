@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Timers;
 using System.Windows;
 using System.Windows.Input;
@@ -32,8 +34,10 @@ namespace RennoNor.DNA
             _fwWizardViewModel.BasicConfig.ConfigType = configType;
             if (configType == ConfigTypeMode.ConfigRenew)
             {
-                // The restore pages choose no server: the first local address serves the files.
-                _fwWizardViewModel.BasicConfig.ServerIP = MyIPAddress.GetAllLocalAddresses().FirstOrDefault(o => !IPAddress.IsLoopback(o));
+                // The restore pages choose no server: the first local IPv4 address (else the first
+                // address) serves the files, since devices reached over IPv4 cannot fetch from IPv6.
+                List<IPAddress> local = MyIPAddress.GetAllLocalAddresses().Where(o => !IPAddress.IsLoopback(o)).ToList();
+                _fwWizardViewModel.BasicConfig.ServerIP = local.FirstOrDefault(o => o.AddressFamily == AddressFamily.InterNetwork) ?? local.FirstOrDefault();
                 this.Content = new ConfigRenewWizardView();
             }
             else

@@ -26,24 +26,54 @@ namespace RennoNor.DNA
             dialog.ShowDialog();
         }
 
-        private void BasicConfig_Click(object sender, RoutedEventArgs e) { Open(new BasicConfigWizardDialog()); }
+        private void BasicConfig_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new BasicConfigWizardDialog());
+        }
 
-        private void ChangeAuth_Click(object sender, RoutedEventArgs e) { Open(new ChangeAuthWizardDialog()); }
+        private void ChangeAuth_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new ChangeAuthWizardDialog());
+        }
 
-        private void Firmware_Click(object sender, RoutedEventArgs e) { Open(new FirmwareWizardDialog(ConfigTypeMode.FirmwareUpdate)); }
+        private void Firmware_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new FirmwareWizardDialog(ConfigTypeMode.FirmwareUpdate));
+        }
 
-        private void ConfigBackup_Click(object sender, RoutedEventArgs e) { Open(new ConfigBackupDialog()); }
+        private void ConfigBackup_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new ConfigBackupDialog());
+        }
 
-        private void ConfigRenew_Click(object sender, RoutedEventArgs e) { Open(new FirmwareWizardDialog(ConfigTypeMode.ConfigRenew)); }
+        private void ConfigRenew_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new FirmwareWizardDialog(ConfigTypeMode.ConfigRenew));
+        }
 
-        private void Reboot_Click(object sender, RoutedEventArgs e) { Open(new RebootWizardDialog()); }
+        private void Reboot_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new RebootWizardDialog());
+        }
 
-        private void SynchTime_Click(object sender, RoutedEventArgs e) { Open(new SynchTimeWizardDialog()); }
+        private void SynchTime_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new SynchTimeWizardDialog());
+        }
 
-        private void SNMP_Click(object sender, RoutedEventArgs e) { Open(new SNMPConfig()); }
+        private void SNMP_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new SNMPConfig());
+        }
 
-        private void ASV_Click(object sender, RoutedEventArgs e) { Open(new ASVWizardDialog()); }
+        private void ASV_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new ASVWizardDialog());
+        }
 
-        private void Export_Click(object sender, RoutedEventArgs e) { Open(new ExportDeviceList(deviceGrid)); }
+        private void Export_Click(object sender, RoutedEventArgs e)
+        {
+            Open(new ExportDeviceList(deviceGrid));
+        }
     }
 }

@@ -202,15 +202,10 @@ namespace RennoNor.DNA.Common
     /// </summary>
     public class DDPDeviceCaches
     {
-        private static DDPDeviceCaches m_single;
+        private static readonly DDPDeviceCaches m_single = new DDPDeviceCaches();
         public static DDPDeviceCaches Single
         {
-            get
-            {
-                if (m_single == null)
-                    m_single = new DDPDeviceCaches();
-                return m_single;
-            }
+            get { return m_single; }
         }
 
         public readonly object SyncRoot = new object();

@@ -107,8 +107,10 @@ namespace RennoNor.DNA.DNALib
             // only early return.
             if (sendThread != null)
             {
-                sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
-                multiSendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
+                lock (sendThread.SendDataQueue)
+                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
+                lock (multiSendThread.SendDataQueue)
+                    multiSendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
             }
         }
 
@@ -122,8 +124,10 @@ namespace RennoNor.DNA.DNALib
             if (sendThread != null)
             {
                 AddRecord(sequence);
-                sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
-                multiSendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
+                lock (sendThread.SendDataQueue)
+                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
+                lock (multiSendThread.SendDataQueue)
+                    multiSendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
             }
         }
 

@@ -361,7 +361,8 @@ namespace RennoNor.DNA.DNALib
                     try
                     {
                         AddRecord(new RecordObj(sequence, new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet)));
-                        sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
+                        lock (sendThread.SendDataQueue)
+                            sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
                     }
                     catch (Exception ex)
                     {
@@ -371,7 +372,8 @@ namespace RennoNor.DNA.DNALib
                 else
                 {
                     AddRecord(new RecordObj(sequence, new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet)));
-                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
+                    lock (sendThread.SendDataQueue)
+                        sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
                 }
             }
         }
@@ -384,7 +386,8 @@ namespace RennoNor.DNA.DNALib
         {
             if (sendThread != null)
             {
-                sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
+                lock (sendThread.SendDataQueue)
+                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
             }
 
         }
@@ -396,7 +399,8 @@ namespace RennoNor.DNA.DNALib
         {
             if (sendThread != null)
             {
-                sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
+                lock (sendThread.SendDataQueue)
+                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
             }
         }
 
@@ -546,7 +550,8 @@ namespace RennoNor.DNA.DNALib
                     }
                     else
                     {
-                        sendThread.SendDataQueue.Enqueue(sendRecord[i].sendData);
+                        lock (sendThread.SendDataQueue)
+                            sendThread.SendDataQueue.Enqueue(sendRecord[i].sendData);
                         sendRecord[i].DelayTime = 10;
                         if (sendRecord[i].ResendTimes < 2)
                         {

@@ -16,15 +16,23 @@ namespace RennoNor.DNA.DNALib
         /// <summary>
         /// J4, to every row: DDP v1 SetBasicInformation, DDP v2 SetDeviceInformation,
         /// SetIPV4Address (and SetIPV6Address), CDP CDPSetBasicSettingData; one step per command.
+        /// With DDP rows among them the wizard showed the DDP pages, which fill no CDPConfig: the
+        /// CDP rows then end at once as a command error, with nothing sent.
         /// </summary>
         public void SendBasicConfig(BasicConfigParam param)
         {
             byte[] auth = new DDPAuthentication(param.UserName, param.Password).ToBytes();
+            bool ddpPages = param.ExecuteList.Any(o => o.IsDDPSupported);
             foreach (ASVExecution_StatusInfo row in param.ExecuteList)
             {
                 if (!row.IsDDPSupported)
                 {
                     row.StartSteps(OPCodeType.SetBasicInformation);
+                    if (ddpPages)
+                    {
+                        row.SetStepResult(new Execution_Status { Command = OPCodeType.SetBasicInformation, RectCode = -4, Extension = (ushort)CDPStatusType.CommandError });
+                        continue;
+                    }
                     CDPSetBasicSettingData data = new CDPSetBasicSettingData(param.CDPConfig);
                     byte[] packet = data.ToBytes(row.DeviceMAC, row.DeviceIP);
                     CDPServer.Single.SendData(packet, data.Sequence);

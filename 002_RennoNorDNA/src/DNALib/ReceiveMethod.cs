@@ -58,6 +58,8 @@ namespace RennoNor.DNA.DNALib
                 // Devices that answer discovery over IPv6 as well are still talked to over IPv4;
                 // only one without an IPv4 address over IPv6.
                 device.DeviceIP = info.DeviceIPaddress.Equals(IPAddress.Any) ? info.DeviceIPv6address : info.DeviceIPaddress;
+                // This reply carries no web port: the device is reached on HTTP's port.
+                device.WebPortNumber = 80;
             }
             device.IsDDPSupported = true;
             device.DDPVersion = header.DDPVersion;
@@ -271,8 +273,8 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// A CDP device's answer to its basic settings: the header's status (CDPStatusType) is
-        /// the result code.
+        /// A CDP device's answer to its basic settings: a status (CDPStatusType) other than
+        /// NoError gives RectCode -4 with the status in Extension.
         /// </summary>
         public void GetCDPSetBasicSetting(CDPHeader header, IPAddress address, byte[] packet)
         {
@@ -281,7 +283,11 @@ namespace RennoNor.DNA.DNALib
                 return;
             Execution_Status_Result result = new Execution_Status_Result(device.DeviceMAC, device.DeviceIP, device.ModelName, device.SerialNumber, false, 0, "");
             result.Command = OPCodeType.SetBasicInformation;
-            result.RectCode = (int)header.Status;
+            if (header.Status != CDPStatusType.NoError)
+            {
+                result.RectCode = -4;
+                result.Extension = (ushort)header.Status;
+            }
             LibManager.mSingle.RaiseSettingResult(result);
         }
 

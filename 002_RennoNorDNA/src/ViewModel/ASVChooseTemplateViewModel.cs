@@ -40,8 +40,7 @@ namespace RennoNor.DNA.ViewModel
                 return;
             if (IsCurrentPage)
             {
-                // Emptied first, so that ASVWizardDialog, which copies each list read into
-                // UserDefineMACList entry by entry, has nothing to copy into.
+                // Emptied first: the chosen template's entries are copied in when the page is left.
                 ConfigParam.UserDefineMACList.Clear();
                 Templates.Clear();
                 LibManager.mSingle.ShowUserDefinMACAddressEvent += mSingle_ShowUserDefinMACAddressEvent;
