@@ -28,6 +28,8 @@ namespace Tests
                 BasicConfigParam v1 = Basic(engine, V1, "10.99.0.14", "core-v1");
                 BasicConfigParam v2 = Basic(engine, V2, "10.99.0.15", "core-v2");
                 v2.IPv6Address = "fe80::15";
+                v1.SpecifyCustomizedDNS = true;
+                v2.IPv6Gateway = "fe80::1";
                 BasicConfigParam cdp = Basic(engine, Cdp, "", "");
                 cdp.CDPConfig = CdpConfig("admin");
 
@@ -50,6 +52,8 @@ namespace Tests
                 Assert.Equal("core-v1", Held(engine, V1).SystemName);
                 Assert.Equal("10.99.0.15", Held(engine, V2).IP.ToString());
                 Assert.Equal("fe80::15", Held(engine, V2).IPv6.ToString());
+                Assert.Equal(1, Held(engine, V1).SpecifyCustomizedDNS);
+                Assert.Equal("fe80::1", Held(engine, V2).IPv6Gateway.ToString());
                 Assert.Equal("core-cdp", Held(engine, Cdp).SystemName);
                 Assert.Equal(60u, Held(engine, Cdp).GroupTimer);
                 // A CDP device answers with its records, which update the list at once.

@@ -60,12 +60,19 @@ namespace StandInSwitch
         public IPAddress PrimaryDNS = IPAddress.Any;
         public IPAddress SecondaryDNS = IPAddress.Any;
         public byte SpecifyCustomizedDNS;
+        public byte IPv4Enable = 1;
 
         /// <summary>
         /// Null when the device has no IPv6 address (16 zero bytes on the wire).
         /// </summary>
         public IPAddress IPv6;
         public byte IPv6Prefix = 64;
+        public IPAddress IPv6Gateway = IPAddress.IPv6Any;
+        public byte DHCPv6;
+        public byte IPv6Enable = 1;
+        public byte SpecifyCustomizedDNSv6;
+        public IPAddress PrimaryDNSv6 = IPAddress.IPv6Any;
+        public IPAddress SecondaryDNSv6 = IPAddress.IPv6Any;
 
         public string BrandName = "";
         public string ProductName = "";

@@ -125,7 +125,8 @@ namespace StandInSwitch
         }
 
         /// <summary>
-        /// SetIPV4Address: DHCP (u8), then address, mask, gateway, primary and secondary DNS (4 each).
+        /// SetIPV4Address: DHCP (u8), then address, mask, gateway, primary and secondary DNS (4 each),
+        /// SpecifyCustomizedDNS (u8) and IPv4Enable (u8).
         /// </summary>
         private static void SetIPv4Address(Device device, byte[] data)
         {
@@ -135,15 +136,24 @@ namespace StandInSwitch
             device.Gateway = new IPAddress(Bytes(data, 9, 4));
             device.PrimaryDNS = new IPAddress(Bytes(data, 13, 4));
             device.SecondaryDNS = new IPAddress(Bytes(data, 17, 4));
+            device.SpecifyCustomizedDNS = data[21];
+            device.IPv4Enable = data[22];
         }
 
         /// <summary>
-        /// SetIPV6Address: the address (16) and prefix length (u8).
+        /// SetIPV6Address: the address (16), prefix length (u8), gateway (16), DHCPv6 (u8),
+        /// IPv6Enable (u8), SpecifyCustomizedDNSv6 (u8), primary and secondary DNS (16 each).
         /// </summary>
         private static void SetIPv6Address(Device device, byte[] data)
         {
             device.IPv6 = new IPAddress(Bytes(data, 0, 16));
             device.IPv6Prefix = data[16];
+            device.IPv6Gateway = new IPAddress(Bytes(data, 17, 16));
+            device.DHCPv6 = data[33];
+            device.IPv6Enable = data[34];
+            device.SpecifyCustomizedDNSv6 = data[35];
+            device.PrimaryDNSv6 = new IPAddress(Bytes(data, 36, 16));
+            device.SecondaryDNSv6 = new IPAddress(Bytes(data, 52, 16));
         }
 
         /// <summary>

@@ -58,8 +58,9 @@ namespace RennoNor.DNA.Common
 
     /// <summary>
     /// The basic network settings (J4): DDP v1 devices get SetBasicInformation, DDP v2 devices
-    /// SetDeviceInformation, SetIPV4Address and, when IPv6Address is given, SetIPV6Address; CDP
-    /// devices get CDPConfig. Addresses are held as the text the page edits.
+    /// SetDeviceInformation, SetIPV4Address and, when the IPv6 tab sets anything (an address,
+    /// DHCPv6, IPv6 turned off or IPv6 DNS servers), SetIPV6Address; CDP devices get CDPConfig.
+    /// Addresses are held as the text the page edits.
     /// </summary>
     public class BasicConfigParam : ExecuteParam<ASVExecution_StatusInfo>, IDataErrorInfo
     {
@@ -74,6 +75,14 @@ namespace RennoNor.DNA.Common
         private string secondaryDNS;
         private string ipv6Address;
         private string ipv6Prefix = "64";
+        private bool ipv4Enable = true;
+        private bool specifyCustomizedDNS;
+        private bool ipv6Enable = true;
+        private bool dhcpv6;
+        private string ipv6Gateway;
+        private bool specifyCustomizedDNSv6;
+        private string primaryDNSv6;
+        private string secondaryDNSv6;
         private CDPBasicConfigParam cdpConfig = new CDPBasicConfigParam();
 
         public string UserName
@@ -159,6 +168,70 @@ namespace RennoNor.DNA.Common
         }
 
         /// <summary>
+        /// IPv4 on (v4enable).
+        /// </summary>
+        public bool IPv4Enable
+        {
+            get { return ipv4Enable; }
+            set { ipv4Enable = value; OnPropertyChanged("IPv4Enable"); }
+        }
+
+        /// <summary>
+        /// The device uses PrimaryDNS and SecondaryDNS (dnsv4enable), as a DDP v1 device's
+        /// discovery reply tells.
+        /// </summary>
+        public bool SpecifyCustomizedDNS
+        {
+            get { return specifyCustomizedDNS; }
+            set { specifyCustomizedDNS = value; OnPropertyChanged("SpecifyCustomizedDNS"); }
+        }
+
+        /// <summary>
+        /// IPv6 on (v6enable).
+        /// </summary>
+        public bool IPv6Enable
+        {
+            get { return ipv6Enable; }
+            set { ipv6Enable = value; OnPropertyChanged("IPv6Enable"); }
+        }
+
+        /// <summary>
+        /// False: the static IPv6 address below; true: DHCPv6 (the ipv6Mode radios).
+        /// </summary>
+        public bool DHCPv6
+        {
+            get { return dhcpv6; }
+            set { dhcpv6 = value; OnPropertyChanged("DHCPv6"); }
+        }
+
+        public string IPv6Gateway
+        {
+            get { return ipv6Gateway; }
+            set { ipv6Gateway = value; OnPropertyChanged("IPv6Gateway"); }
+        }
+
+        /// <summary>
+        /// The device uses PrimaryDNSv6 and SecondaryDNSv6 (dnsv6enable).
+        /// </summary>
+        public bool SpecifyCustomizedDNSv6
+        {
+            get { return specifyCustomizedDNSv6; }
+            set { specifyCustomizedDNSv6 = value; OnPropertyChanged("SpecifyCustomizedDNSv6"); }
+        }
+
+        public string PrimaryDNSv6
+        {
+            get { return primaryDNSv6; }
+            set { primaryDNSv6 = value; OnPropertyChanged("PrimaryDNSv6"); }
+        }
+
+        public string SecondaryDNSv6
+        {
+            get { return secondaryDNSv6; }
+            set { secondaryDNSv6 = value; OnPropertyChanged("SecondaryDNSv6"); }
+        }
+
+        /// <summary>
         /// The settings of the CDP devices (their page of the wizard).
         /// </summary>
         public CDPBasicConfigParam CDPConfig
@@ -174,14 +247,14 @@ namespace RennoNor.DNA.Common
         {
             get
             {
-                string[] columns = { "DeviceIPv4", "SubnetMask", "DefaultGateway", "PrimaryDNS", "SecondaryDNS", "IPv6Address", "IPv6Prefix" };
+                string[] columns = { "DeviceIPv4", "SubnetMask", "DefaultGateway", "PrimaryDNS", "SecondaryDNS", "IPv6Address", "IPv6Prefix", "IPv6Gateway", "PrimaryDNSv6", "SecondaryDNSv6" };
                 return string.Join(", ", columns.Select(o => this[o]).Where(o => o != "").Distinct());
             }
         }
 
         /// <summary>
         /// A static address (DHCP 0) needs the IPv4 address and mask; the gateway, the DNS servers
-        /// and the IPv6 address may be empty. Messages are resource keys.
+        /// and the IPv6 addresses may be empty. Messages are resource keys.
         /// </summary>
         public string this[string columnName]
         {
@@ -204,6 +277,12 @@ namespace RennoNor.DNA.Common
                         return IsAddress(ipv6Address, AddressFamily.InterNetworkV6, true) ? "" : "InputError_IPv6";
                     case "IPv6Prefix":
                         return string.IsNullOrEmpty(ipv6Address) || (byte.TryParse(ipv6Prefix, out prefix) && prefix <= 128) ? "" : "InputError_IPv6";
+                    case "IPv6Gateway":
+                        return IsAddress(ipv6Gateway, AddressFamily.InterNetworkV6, true) ? "" : "InputError_IPv6";
+                    case "PrimaryDNSv6":
+                        return IsAddress(primaryDNSv6, AddressFamily.InterNetworkV6, true) ? "" : "InputError_IPv6";
+                    case "SecondaryDNSv6":
+                        return IsAddress(secondaryDNSv6, AddressFamily.InterNetworkV6, true) ? "" : "InputError_IPv6";
                 }
                 return "";
             }

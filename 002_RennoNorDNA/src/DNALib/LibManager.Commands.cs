@@ -44,7 +44,8 @@ namespace RennoNor.DNA.DNALib
                 }
                 else
                 {
-                    bool ipv6 = !string.IsNullOrEmpty(param.IPv6Address);
+                    // The IPv6 tab sets something: an address, DHCPv6, IPv6 off or its DNS servers.
+                    bool ipv6 = !string.IsNullOrEmpty(param.IPv6Address) || param.DHCPv6 || !param.IPv6Enable || param.SpecifyCustomizedDNSv6;
                     row.StartSteps(ipv6
                         ? new[] { OPCodeType.SetDeviceInformation, OPCodeType.SetIPV4Address, OPCodeType.SetIPV6Address }
                         : new[] { OPCodeType.SetDeviceInformation, OPCodeType.SetIPV4Address });
@@ -244,31 +245,45 @@ namespace RennoNor.DNA.DNALib
         /// <summary>
         /// SetIPV4Address's body after the authentication, and the rest of SetBasicInformation's:
         /// DHCP (u8: 0 static, 1 DHCP, 2 BootP), then the address, mask, gateway and primary and
-        /// secondary DNS (4 each; empty text is 0.0.0.0).
+        /// secondary DNS (4 each; empty text is 0.0.0.0), SpecifyCustomizedDNS (u8) and IPv4Enable
+        /// (u8).
         /// </summary>
         private static byte[] IPv4Settings(BasicConfigParam param)
         {
-            byte[] buffer = new byte[21];
+            byte[] buffer = new byte[23];
             int offset = 0;
             Utility.AppendByte(new[] { (byte)param.DHCP }, ref buffer, ref offset);
             foreach (string ip in new[] { param.DeviceIPv4, param.SubnetMask, param.DefaultGateway, param.PrimaryDNS, param.SecondaryDNS })
             {
                 Utility.AppendByte(MyIPAddress.Parse(string.IsNullOrEmpty(ip) ? "0.0.0.0" : ip).GetAddressBytes(), ref buffer, ref offset);
             }
+            Utility.AppendByte(new[] { (byte)(param.SpecifyCustomizedDNS ? 1 : 0), (byte)(param.IPv4Enable ? 1 : 0) }, ref buffer, ref offset);
             return buffer;
         }
 
         /// <summary>
-        /// SetIPV6Address's body after the authentication: the address (16) and the prefix length
-        /// (u8).
+        /// SetIPV6Address's body after the authentication: the address (16), the prefix length
+        /// (u8), the gateway (16), DHCPv6 (u8), IPv6Enable (u8), SpecifyCustomizedDNSv6 (u8), then
+        /// the primary and secondary DNS (16 each); empty text is ::.
         /// </summary>
         private static byte[] IPv6Settings(BasicConfigParam param)
         {
-            byte[] buffer = new byte[17];
+            byte[] buffer = new byte[68];
             int offset = 0;
-            Utility.AppendByte(MyIPAddress.Parse(param.IPv6Address).GetAddressBytes(), ref buffer, ref offset);
-            Utility.AppendByte(new[] { byte.Parse(param.IPv6Prefix) }, ref buffer, ref offset);
+            byte prefix;
+            byte.TryParse(param.IPv6Prefix, out prefix);
+            Utility.AppendByte(IPv6Bytes(param.IPv6Address), ref buffer, ref offset);
+            Utility.AppendByte(new[] { prefix }, ref buffer, ref offset);
+            Utility.AppendByte(IPv6Bytes(param.IPv6Gateway), ref buffer, ref offset);
+            Utility.AppendByte(new[] { (byte)(param.DHCPv6 ? 1 : 0), (byte)(param.IPv6Enable ? 1 : 0), (byte)(param.SpecifyCustomizedDNSv6 ? 1 : 0) }, ref buffer, ref offset);
+            Utility.AppendByte(IPv6Bytes(param.PrimaryDNSv6), ref buffer, ref offset);
+            Utility.AppendByte(IPv6Bytes(param.SecondaryDNSv6), ref buffer, ref offset);
             return buffer;
+        }
+
+        private static byte[] IPv6Bytes(string ip)
+        {
+            return MyIPAddress.Parse(string.IsNullOrEmpty(ip) ? "::" : ip).GetAddressBytes();
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace RennoNor.DNA.View
 
         /// <summary>
         /// DHCP codes: 0 means no DHCP, 1 DHCP and 2 BootP. Any other value leaves all three radios
-        /// unchecked.
+        /// unchecked. DHCPv6 checks one of the two IPv6 mode radios.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -38,12 +38,20 @@ namespace RennoNor.DNA.View
                 {
                     radioBooTP.IsChecked = true;
                 }
+                if (param.DHCPv6)
+                {
+                    radioDHCP6.IsChecked = true;
+                }
+                else
+                {
+                    radioNoneDHCP6.IsChecked = true;
+                }
             }
         }
         
         /// <summary>
-        /// Shared Checked handler of all three IPv4 mode radios. It tells them apart by Name, so
-        /// renaming one in the XAML breaks its mapping.
+        /// Shared Checked handler of all three IPv4 mode radios and both IPv6 ones. It tells them
+        /// apart by Name, so renaming one in the XAML breaks its mapping.
         /// </summary>
         private void radioNoneDHCP_Checked(object sender, RoutedEventArgs e)
         {
@@ -64,6 +72,16 @@ namespace RennoNor.DNA.View
                 if (rb.Name == "radioBooTP")
                 {
                     param.DHCP = 2;
+                }
+
+                if (rb.Name == "radioNoneDHCP6")
+                {
+                    param.DHCPv6 = false;
+                }
+
+                if (rb.Name == "radioDHCP6")
+                {
+                    param.DHCPv6 = true;
                 }
             }          
         }
