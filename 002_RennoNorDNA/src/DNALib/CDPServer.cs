@@ -107,10 +107,8 @@ namespace RennoNor.DNA.DNALib
             // only early return.
             if (sendThread != null)
             {
-                lock (sendThread.SendDataQueue)
-                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
-                lock (multiSendThread.SendDataQueue)
-                    multiSendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
+                sendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
+                multiSendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
             }
         }
 
@@ -124,10 +122,8 @@ namespace RennoNor.DNA.DNALib
             if (sendThread != null)
             {
                 AddRecord(sequence);
-                lock (sendThread.SendDataQueue)
-                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
-                lock (multiSendThread.SendDataQueue)
-                    multiSendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
+                sendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteBroadcast, packet));
+                multiSendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(cdpRemoteMulticast, packet));
             }
         }
 

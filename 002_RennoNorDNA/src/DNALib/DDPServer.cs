@@ -361,8 +361,7 @@ namespace RennoNor.DNA.DNALib
                     try
                     {
                         AddRecord(new RecordObj(sequence, new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet)));
-                        lock (sendThread.SendDataQueue)
-                            sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
+                        sendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
                     }
                     catch (Exception ex)
                     {
@@ -372,8 +371,7 @@ namespace RennoNor.DNA.DNALib
                 else
                 {
                     AddRecord(new RecordObj(sequence, new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet)));
-                    lock (sendThread.SendDataQueue)
-                        sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
+                    sendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
                 }
             }
         }
@@ -386,8 +384,7 @@ namespace RennoNor.DNA.DNALib
         {
             if (sendThread != null)
             {
-                lock (sendThread.SendDataQueue)
-                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
+                sendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpRemote, packet));
             }
 
         }
@@ -399,8 +396,7 @@ namespace RennoNor.DNA.DNALib
         {
             if (sendThread != null)
             {
-                lock (sendThread.SendDataQueue)
-                    sendThread.SendDataQueue.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
+                sendThread.Enqueue(new KeyValuePair<IPEndPoint, byte[]>(ddpV6Remote, packet));
             }
         }
 
@@ -550,8 +546,7 @@ namespace RennoNor.DNA.DNALib
                     }
                     else
                     {
-                        lock (sendThread.SendDataQueue)
-                            sendThread.SendDataQueue.Enqueue(sendRecord[i].sendData);
+                        sendThread.Enqueue(sendRecord[i].sendData);
                         sendRecord[i].DelayTime = 10;
                         if (sendRecord[i].ResendTimes < 2)
                         {
@@ -731,6 +726,18 @@ namespace RennoNor.DNA.DNALib
             Client = udp;
             ClientList.Add(udp);
             SendDataQueue = new Queue<KeyValuePair<IPEndPoint, byte[]>>();
+        }
+
+        /// <summary>
+        /// Queues a packet under the lock that Send takes to dequeue: replies, timers and screens
+        /// queue from several threads at once.
+        /// </summary>
+        public void Enqueue(KeyValuePair<IPEndPoint, byte[]> data)
+        {
+            lock (SendDataQueue)
+            {
+                SendDataQueue.Enqueue(data);
+            }
         }
 
         private void Send()

@@ -255,7 +255,7 @@ namespace RennoNor.DNA.DNALib
             Utility.AppendByte(new[] { (byte)param.DHCP }, ref buffer, ref offset);
             foreach (string ip in new[] { param.DeviceIPv4, param.SubnetMask, param.DefaultGateway, param.PrimaryDNS, param.SecondaryDNS })
             {
-                Utility.AppendByte(MyIPAddress.Parse(string.IsNullOrEmpty(ip) ? "0.0.0.0" : ip).GetAddressBytes(), ref buffer, ref offset);
+                Utility.AppendByte(MyIPAddress.Parse(ip).GetAddressBytes(), ref buffer, ref offset);
             }
             Utility.AppendByte(new[] { (byte)(param.SpecifyCustomizedDNS ? 1 : 0), (byte)(param.IPv4Enable ? 1 : 0) }, ref buffer, ref offset);
             return buffer;
