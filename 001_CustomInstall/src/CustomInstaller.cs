@@ -107,7 +107,15 @@ namespace CustomInstall
             mProcess.StartInfo.Arguments = "/c" + Operation;
             mProcess.Start();
             mProcess.WaitForExit();
-            mProcess.StandardInput.Write("exit");
+            try
+            {
+                mProcess.StandardInput.Write("exit");
+            }
+            catch (System.IO.IOException)
+            {
+                // cmd.exe /c has already exited and closed its input.
+            }
+            mProcess.Dispose();
             return;
         }
 
@@ -146,7 +154,15 @@ namespace CustomInstall
             mProcess.StartInfo.Arguments = "/c" + Operation;
             mProcess.Start();
             mProcess.WaitForExit();
-            mProcess.StandardInput.Write("exit");
+            try
+            {
+                mProcess.StandardInput.Write("exit");
+            }
+            catch (System.IO.IOException)
+            {
+                // cmd.exe /c has already exited and closed its input.
+            }
+            mProcess.Dispose();
             return;
         }
     }
