@@ -29,7 +29,7 @@ namespace RennoNor.DNA
 
         /// <summary>
         /// The language of Language.ini, else of the system (en-US, zh-CN or zh-TW), else en-US,
-        /// as CheckUpdate.exe loads it.
+        /// as CheckUpdate.exe loads it; en-US too when that language's file does not load.
         /// </summary>
         private void LoadLanguage()
         {
@@ -43,12 +43,18 @@ namespace RennoNor.DNA
                     lang = "en-US";
                 }
             }
+            ResourceDictionary rd = null;
             try
             {
                 string xaml = Path.Combine(dir, string.Format("Language\\{0}.xaml", lang));
-                Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri(xaml, UriKind.RelativeOrAbsolute) });
+                rd = new ResourceDictionary() { Source = new Uri(xaml, UriKind.RelativeOrAbsolute) };
             }
             catch { }
+            if (null == rd) // a missing or broken language file: en-US
+            {
+                rd = new ResourceDictionary() { Source = new Uri(Path.Combine(dir, "Language\\en-US.xaml"), UriKind.RelativeOrAbsolute) };
+            }
+            Resources.MergedDictionaries.Add(rd);
         }
     }
 }

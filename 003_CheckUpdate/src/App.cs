@@ -21,7 +21,7 @@ namespace CheckUpdate
         [DllImport("user32.dll", EntryPoint = "ShowWindow")]
         public extern static bool ShowWindow(IntPtr hWnd, int nCmdShow);
 
-        [DllImport("Kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+        [DllImport("Kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
         private static extern IntPtr CreateMutex(IntPtr lpMutexAttributes, int bInitialOwner, string lpName);
 
         [DllImport("Kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
@@ -37,7 +37,8 @@ namespace CheckUpdate
             if (OpenMutex(0x1F0001, 0, appId) == IntPtr.Zero)
             {
                 CreateMutex(IntPtr.Zero, 0, appId);
-                _IsFirst = true;
+                // ERROR_ALREADY_EXISTS (183): another instance created it since OpenMutex.
+                _IsFirst = Marshal.GetLastWin32Error() != 183;
             }
 
             return _IsFirst;
@@ -144,14 +145,14 @@ namespace CheckUpdate
             try
             {
                 rd = new ResourceDictionary() { Source = new Uri(xaml, UriKind.RelativeOrAbsolute) };
-                if (null == rd) //如果有误，读取0409
-                {
-                    xaml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Format("Language\\{0}.xaml", "en-US"));
-                    rd = new ResourceDictionary() { Source = new Uri(xaml, UriKind.RelativeOrAbsolute) };
-                }
-                Resources.MergedDictionaries.Add(rd);
             }
             catch { }
+            if (null == rd) //如果有误，读取0409
+            {
+                xaml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Format("Language\\{0}.xaml", "en-US"));
+                rd = new ResourceDictionary() { Source = new Uri(xaml, UriKind.RelativeOrAbsolute) };
+            }
+            Resources.MergedDictionaries.Add(rd);
         }
     }
 

@@ -24,7 +24,7 @@ namespace CheckUpdate
         private const string VersionFile = "version_check.xml";
 
         //远程版本更新文件URL
-        private const string VersionUrl = "http://software.rennonor.com.tw/upgrade/DNA/check_version.php";
+        private const string VersionUrl = "https://software.rennonor.com.tw/upgrade/DNA/check_version.php";
 
         private static MainWindow1 m_MainWindow;
 
@@ -154,7 +154,7 @@ namespace CheckUpdate
         {
             Action action = () =>
                 {
-                    double dp = e.BytesReceived * 100 / e.TotalBytesToReceive;
+                    double dp = e.ProgressPercentage;
                     this.pro_bar.Value = dp;
                     this.pro_process.Text = string.Format("{0}%", dp);
                 };
@@ -178,12 +178,14 @@ namespace CheckUpdate
         {
             try
             {
-                FileStream fs = new FileStream(path, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read);
-                MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-                byte[] hash = md5.ComputeHash(fs);
-                string fileMD5 = BitConverter.ToString(hash);
-                fileMD5 = fileMD5.Replace("-", "");
-                return fileMD5;
+                using (FileStream fs = new FileStream(path, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider())
+                {
+                    byte[] hash = md5.ComputeHash(fs);
+                    string fileMD5 = BitConverter.ToString(hash);
+                    fileMD5 = fileMD5.Replace("-", "");
+                    return fileMD5;
+                }
             }
             catch (Exception ex)
             {

@@ -93,7 +93,7 @@ namespace CheckUpdate
             {
                 this.result = MessageBoxResult.OK;
             }
-            else if (this.option == MessageBoxButton.YesNo)
+            else if ((this.option == MessageBoxButton.YesNo) || (this.option == MessageBoxButton.YesNoCancel))
             {
                 this.result = MessageBoxResult.Yes;
             }
