@@ -56,6 +56,7 @@ namespace Tests
                 Assert.Equal("fe80::1", Held(engine, V2).IPv6Gateway.ToString());
                 Assert.Equal("core-cdp", Held(engine, Cdp).SystemName);
                 Assert.Equal(60u, Held(engine, Cdp).GroupTimer);
+                Assert.Equal((ushort)8080, Held(engine, Cdp).WebPort);
                 // A CDP device answers with its records, which update the list at once.
                 Assert.Equal("10.99.0.16", engine.Device(Cdp).DeviceIP.ToString());
 
@@ -393,7 +394,7 @@ namespace Tests
         private static CDPBasicConfigParam CdpConfig(string password)
         {
             return new CDPBasicConfigParam { DeviceIPv4 = "10.99.0.16", SubnetMask = "255.255.255.0", DefaultGateway = "10.99.0.1", ProductName = "StandIn Switch CDP",
-                SystemName = "core-cdp", Location = "rack 9", Password = password, GroupInterval = "60", WebPortNumber = "80" };
+                SystemName = "core-cdp", Location = "rack 9", Password = password, GroupInterval = "60", WebPortNumber = "8080" };
         }
 
         private static byte[] RebootPacket(bool reset, ushort ddpVersion, string subVersion)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
@@ -117,6 +118,49 @@ namespace Tests
             packet[0] = 0x12;
             Assert.Null(DDPHeader.GetDDPHeader(packet, ref offset));
             Assert.Equal(0, offset);
+        }
+
+        [Fact]
+        public void AnAddressOrPortThatCannotBeBoundIsLeftOutAndTheRestWork()
+        {
+            Device device = Program.SampleDevices()[1];
+            using (Bind(IPAddress.Parse("10.99.0.2"), Contast.DDPServerPort))
+            using (Bind(IPAddress.Any, Contast.CDPServerMultiCastPort))
+            using (EngineFixture engine = new EngineFixture(device))
+            {
+                Assert.True(EngineFixture.WaitFor(() => engine.Device(device.MAC) != null));
+                // No socket is kept on an address the engine does not use (fd99::1, a global
+                // IPv6 address), nor on the CDP broadcast port when the multicast port is taken.
+                Bind(IPAddress.Parse("fd99::1"), Contast.DDPServerPort).Close();
+                Bind(IPAddress.Any, Contast.CDPServerBroadCastPort).Close();
+            }
+        }
+
+        /// <summary>
+        /// A UDP socket that shares its port with no other (Mono lets sockets share by default).
+        /// </summary>
+        private static Socket Bind(IPAddress address, int port)
+        {
+            Socket socket = new Socket(address.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+            socket.Bind(new IPEndPoint(address, port));
+            return socket;
+        }
+
+        [Fact]
+        public void CdpRecordsAreReadWithinTheirDeclaredLength()
+        {
+            List<byte> packet = new List<byte>();
+            Utility.AppendBytes("abc", 99, ref packet);
+            Utility.AppendBytes("sw-1", (ushort)ParameterIdType.ProductName, ref packet);
+            Utility.AppendBytes(new byte[0], (ushort)ParameterIdType.IPAddress, ref packet);
+            CDPDataInformation info = CDPDataInformation.Parse(packet.ToArray(), 0);
+            Assert.Equal("sw-1", info.ProductName);
+            Assert.Null(info.IPAddress);
+
+            packet.Clear();
+            Utility.AppendBytes((ushort)60, (ushort)ParameterIdType.GroupTimer, ref packet);
+            Assert.Equal(0u, CDPDataInformation.Parse(packet.ToArray(), 0).GroupTimer);
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Text;
 using CodePlex.JPMikkers.TFTP;
 using RennoNor.DNA.Common;
 using RennoNor.DNA.DNALib;
+using RennoNor.DNA.ViewModel;
 using StandInSwitch;
 using Xunit;
 
@@ -176,13 +177,23 @@ namespace Tests
         {
             byte[] v1 = Encoding.ASCII.GetBytes("hostname restored-v1\n");
             byte[] v2 = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("hostname restored-v2\n", 50)));
-            Staged("v1.cfg", v1);
-            Staged("v2.cfg", v2);
+            // Two files of one name from two folders, staged by the wizard as DNA.exe does.
+            FirmwareWizardViewModel wizard = new FirmwareWizardViewModel();
             CommonConfigParam param = Start(ConfigTypeMode.ConfigRenew, "", devices[0], devices[1]);
-            param.ExecuteList[0].FileNameOrURL = "v1.cfg";
-            param.ExecuteList[1].FileNameOrURL = "v2.cfg";
+            wizard.BasicConfig.ConfigType = param.ConfigType;
+            wizard.BasicConfig.ServerIP = param.ServerIP;
+            wizard.BasicConfig.UserName = param.UserName;
+            wizard.BasicConfig.Password = param.Password;
+            byte[][] contents = { v1, v2 };
+            for (int i = 0; i < 2; i++)
+            {
+                string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+                param.ExecuteList[i].FileNameOrURL = Path.Combine(folder, "sw.cfg");
+                File.WriteAllBytes(param.ExecuteList[i].FileNameOrURL, contents[i]);
+                wizard.BasicConfig.ExecuteList.Add(param.ExecuteList[i]);
+            }
 
-            LibManager.mSingle.SendCommonConfig(param);
+            wizard.OnRequestSendParam();
 
             Assert.True(EngineFixture.WaitFor(() => results.Count == 2));
             Assert.Equal(v1, devices[0].Configuration);

@@ -285,6 +285,7 @@ namespace StandInSwitch
                 device.Gateway = new IPAddress(records[6]);
                 device.DHCP = records[10][0];
                 device.GroupTimer = BitConverter.ToUInt32(records[22], 0);
+                device.WebPort = BitConverter.ToUInt16(records[21], 0);
                 status = CdpNoError;
             }
             return CdpReply(device, request, CdpDiscoverSetResponse, status, DiscoverRecords(device));

@@ -43,8 +43,7 @@ namespace RennoNor.DNA.DNALib
             CDPDataInformation result = new CDPDataInformation();
 
             int count = 0;
-            // The count cap stops the loop even when a record leaves offset where it was, as the
-            // no-op cases below do, so a packet of such records cannot loop forever.
+            // The count cap bounds the loop at 25 records, however short each one is.
             while (offset <= packet.Length - 4 && count < 25)
             {
                 // Each record begins with a two-byte id and a two-byte length that counts those
@@ -60,6 +59,9 @@ namespace RennoNor.DNA.DNALib
                 {
                     break;
                 }
+                // The next record starts after this one's payload, whatever a case below reads
+                // of it.
+                int next = offset + paramLength;
                 switch (paramId)
                 {
                     case ParameterIdType.ProductName:
@@ -72,19 +74,21 @@ namespace RennoNor.DNA.DNALib
                         result.Location = Utility.GetString(packet, ref offset, paramLength);
                         break;
                     case ParameterIdType.IPAddress:
-                        // Address records always take exactly 4 bytes, whatever the declared
-                        // length says. Offset advances by those 4 bytes rather than by
-                        // paramLength.
-                        result.IPAddress = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
+                        // Address records are read as 4 bytes, when the payload holds them.
+                        if (paramLength >= 4)
+                            result.IPAddress = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
                         break;
                     case ParameterIdType.NetMask:
-                        result.NetMask = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
+                        if (paramLength >= 4)
+                            result.NetMask = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
                         break;
                     case ParameterIdType.Gateway:
-                        result.Gateway = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
+                        if (paramLength >= 4)
+                            result.Gateway = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
                         break;
                     case ParameterIdType.TrapIPAddress:
-                        result.TrapIPAddress = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
+                        if (paramLength >= 4)
+                            result.TrapIPAddress = new MyIPAddress(Utility.GetBytes(packet, ref offset, 4));
                         break;
                     case ParameterIdType.NewPassword:
                         result.NewPassword = Utility.GetString(packet, ref offset, paramLength);
@@ -93,28 +97,31 @@ namespace RennoNor.DNA.DNALib
                         result.OldPassword = Utility.GetString(packet, ref offset, paramLength);
                         break;
                     case ParameterIdType.IPMode:
-                        // Number records take their own width (2 bytes here, 4 for GetLTBUInt) and
-                        // ignore paramLength in the same way.
-                        result.IPMode = Utility.GetLTBUshort(packet, ref offset);
+                        // Number records are read at their own width (2 bytes here, 4 for
+                        // GetLTBUInt), when the payload holds it.
+                        if (paramLength >= 2)
+                            result.IPMode = Utility.GetLTBUshort(packet, ref offset);
                         break;
                     case ParameterIdType.FirmwareVersion:
                         result.FirmwareVersion = Utility.GetString(packet, ref offset, paramLength);
                         break;
                     case ParameterIdType.ProductType:
-                        result.ProductType = Utility.GetLTBUshort(packet, ref offset);
+                        if (paramLength >= 2)
+                            result.ProductType = Utility.GetLTBUshort(packet, ref offset);
                         break;
                     case ParameterIdType.HTTPPort:
-                        result.HTTPPort = Utility.GetLTBUshort(packet, ref offset);
+                        if (paramLength >= 2)
+                            result.HTTPPort = Utility.GetLTBUshort(packet, ref offset);
                         break;
                     case ParameterIdType.GroupTimer:
-                        result.GroupTimer = Utility.GetLTBUInt(packet, ref offset);
+                        if (paramLength >= 4)
+                            result.GroupTimer = Utility.GetLTBUInt(packet, ref offset);
                         break;
-                    // Records with no case body do not move offset, so the next id is read from
-                    // this record's payload bytes.
                     case ParameterIdType.AP3014:
                         break;
                     case ParameterIdType.LLDPmode:
-                        result.LLDPmode = Utility.GetLTBUshort(packet, ref offset);
+                        if (paramLength >= 2)
+                            result.LLDPmode = Utility.GetLTBUshort(packet, ref offset);
                         break;
                     case ParameterIdType.LLDPAuthenkey:
                         // This field has a fixed width of 20 bytes, so it is checked on its own
@@ -127,16 +134,20 @@ namespace RennoNor.DNA.DNALib
                         result.LLDPAuthenkey = Utility.GetString(packet, ref offset, 20);
                         break;
                     case ParameterIdType.SNMPMode:
-                        result.SNMPMode = Utility.GetLTBUshort(packet, ref offset);
+                        if (paramLength >= 2)
+                            result.SNMPMode = Utility.GetLTBUshort(packet, ref offset);
                         break;
                     case ParameterIdType.UPGRADE_DELAY_TIME:
-                        result.UPGRADE_DELAY_TIME = Utility.GetLTBUInt(packet, ref offset);
+                        if (paramLength >= 4)
+                            result.UPGRADE_DELAY_TIME = Utility.GetLTBUInt(packet, ref offset);
                         break;
                     case ParameterIdType.UPGRADE_REBOOT_TIME:
-                        result.UPGRADE_REBOOT_TIME = Utility.GetLTBUInt(packet, ref offset);
+                        if (paramLength >= 4)
+                            result.UPGRADE_REBOOT_TIME = Utility.GetLTBUInt(packet, ref offset);
                         break;
                     case ParameterIdType.ATT_UPGRADE_EREASE_FLASH_TIME:
-                        result.ATT_UPGRADE_EREASE_FLASH_TIME = Utility.GetLTBUInt(packet, ref offset);
+                        if (paramLength >= 4)
+                            result.ATT_UPGRADE_EREASE_FLASH_TIME = Utility.GetLTBUInt(packet, ref offset);
                         break;
                     case ParameterIdType.ATT_ERR_STRING:
                         result.ATT_ERR_STRING = Utility.GetString(packet, ref offset, paramLength);
@@ -173,6 +184,7 @@ namespace RennoNor.DNA.DNALib
                     case ParameterIdType.Not_Process_End:
                         break;
                 }
+                offset = next;
             }
             return result;
         }

@@ -51,8 +51,9 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// If the broadcast port cannot be bound, this returns before any thread is created.
-        /// sendThread then stays null and both SendData overloads do nothing.
+        /// If either port cannot be bound, the error is logged and this returns before any thread
+        /// is created, with no port left bound. sendThread then stays null and both SendData
+        /// overloads do nothing.
         /// </summary>
         private void Init()
         {
@@ -66,12 +67,23 @@ namespace RennoNor.DNA.DNALib
             {
                 receiveClient = new UdpClient(Contast.CDPServerBroadCastPort);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorLog.Write(ex);
                 return;
             }
 
-            UdpClient multiReceiveClient = new UdpClient(Contast.CDPServerMultiCastPort, AddressFamily.InterNetwork);
+            UdpClient multiReceiveClient = null;
+            try
+            {
+                multiReceiveClient = new UdpClient(Contast.CDPServerMultiCastPort, AddressFamily.InterNetwork);
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.Write(ex);
+                receiveClient.Close();
+                return;
+            }
             // If the join fails, the socket still listens on its port, just without group
             // membership.
             try

@@ -138,10 +138,18 @@ namespace RennoNor.DNA.DNALib
                     if (IPAddress.IsLoopback(LocalIPClass))
                         continue;
 
-                    // Every adapter binds the same local port 62992. If any bind fails, the catch
-                    // returns from Init and sendThread stays null, so the Send methods then do
-                    // nothing.
-                    UdpClient client = new UdpClient(new IPEndPoint(LocalIPClass, 62992));
+                    // Every adapter binds the same local port 62992. An address that cannot be
+                    // bound is left out; the others still send and receive.
+                    UdpClient client;
+                    try
+                    {
+                        client = new UdpClient(new IPEndPoint(LocalIPClass, 62992));
+                    }
+                    catch (SocketException ex)
+                    {
+                        ErrorLog.Write(ex);
+                        continue;
+                    }
 
 
                     if (LocalIPClass.AddressFamily == AddressFamily.InterNetwork)
@@ -158,6 +166,11 @@ namespace RennoNor.DNA.DNALib
                     else if (LocalIPClass.IsIPv6LinkLocal)
                     {
                         UdpListv6.Add(client);
+                    }
+                    else
+                    {
+                        // Other IPv6 addresses are not used.
+                        client.Close();
                     }
 
                 }

@@ -117,6 +117,7 @@ using System.Collections.Generic;
             Utility.AppendBytes(GateWay.GetAddressBytes(), 6, ref _result);
             Utility.AppendBytes(GroupTimer, 22, ref _result);
             Utility.AppendBytes(IPMode, 10, ref _result);
+            Utility.AppendBytes(HTTPPort, 21, ref _result);
             Utility.AppendBytes(TrapIP.GetAddressBytes(), 7, ref _result);
             Utility.AppendBytes(OldPass, 25, ref _result);
             Utility.AppendBytes(100u, 27, ref _result);

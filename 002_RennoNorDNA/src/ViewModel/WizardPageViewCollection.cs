@@ -717,16 +717,18 @@ namespace RennoNor.DNA.ViewModel
                     }
                     else
                     {                        
+                        Dictionary<string, string> staged = new Dictionary<string, string>();
                         foreach (ReplyStatusInfo info in param.ExecuteList)
                         {
-                            // Files are staged by name only, so two devices whose files share a
-                            // name overwrite each other's staged copy and the last one copied
-                            // wins.
-                            targetFile = Path.Combine(Utility.GetFirmwares(), Path.GetFileName(info.FileNameOrURL));
+                            string name = StagedName(info, staged);
+                            targetFile = Path.Combine(Utility.GetFirmwares(), name);
                             if (info.FileNameOrURL != targetFile)
                             {
                                 File.Copy(info.FileNameOrURL, targetFile, true);
                             }
+                            // The device is given the name its image is staged under.
+                            if (name != Path.GetFileName(info.FileNameOrURL))
+                                info.FileNameOrURL = targetFile;
                         }
                     }
                     LibManager.mSingle.SendFirmwareUpgrade(param);
@@ -734,16 +736,18 @@ namespace RennoNor.DNA.ViewModel
                 else if (param.ConfigType == ConfigTypeMode.ConfigRenew)
                 {
                     Transfer.Single.ResetRootPath("");
+                    Dictionary<string, string> staged = new Dictionary<string, string>();
                     foreach (ReplyStatusInfo info in param.ExecuteList)
                     {
-                        targetFile = Path.Combine(Utility.GetFirmwares(), Path.GetFileName(info.FileNameOrURL));
+                        string name = StagedName(info, staged);
+                        targetFile = Path.Combine(Utility.GetFirmwares(), name);
                         if (info.FileNameOrURL != targetFile)
                         {
                             File.Copy(info.FileNameOrURL, targetFile, true);
                         }
-                        // After staging, only the file name is kept, e.g. C:\cfg\sw1.cfg becomes
+                        // After staging, only the staged name is kept, e.g. C:\cfg\sw1.cfg becomes
                         // sw1.cfg.
-                        info.FileNameOrURL = Path.GetFileName(info.FileNameOrURL);
+                        info.FileNameOrURL = name;
                     }
                     LibManager.mSingle.SendCommonConfig(param);
                 }
@@ -758,6 +762,22 @@ namespace RennoNor.DNA.ViewModel
             // Runs synchronously on the caller's thread. A failing File.Copy throws out through
             // MoveToNextPage after the page has changed and before RequestConfirm is raised.
             executeMethod(this.BasicConfig);                                
+        }
+
+        /// <summary>
+        /// The name a row's file is staged under: its own name, or, when a file of that name from
+        /// another folder is staged already, that name after the device's MAC.
+        /// </summary>
+        private static string StagedName(ReplyStatusInfo info, Dictionary<string, string> staged)
+        {
+            string name = Path.GetFileName(info.FileNameOrURL);
+            string source;
+            if (staged.TryGetValue(name, out source) && source != info.FileNameOrURL)
+            {
+                name = info.DeviceMAC.ToLineString() + "_" + name;
+            }
+            staged[name] = info.FileNameOrURL;
+            return name;
         }
 
         #endregion
