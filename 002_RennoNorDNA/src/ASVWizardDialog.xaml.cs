@@ -86,9 +86,10 @@ namespace RennoNor.DNA
                     maccount++;
                 }
             }
-            // Arms a 30-second timeout once settings are sent. Elapsed is attached on every
-            // confirm and only detached when it fires or the window closes.
+            // Arms a 30-second timeout once settings are sent. Elapsed is attached once, and
+            // detached when it fires or the window closes.
             this.OutTimeTimer.Interval = 30000;
+            this.OutTimeTimer.Elapsed -= new ElapsedEventHandler(OutTimeTimer_Elapsed);
             this.OutTimeTimer.Elapsed += new ElapsedEventHandler(OutTimeTimer_Elapsed);
             this.OutTimeTimer.Enabled = true;
 

@@ -54,6 +54,8 @@ namespace RennoNor.DNA
         void _basicWizardViewModel_RequestConfirm(object sender, EventArgs e)
         {
             OutTimeTimer.Interval = 30 * 1000;
+            // Detached first, so a second confirm leaves one handler attached.
+            OutTimeTimer.Elapsed -= new ElapsedEventHandler(OutTimeTimer_Elapsed);
             OutTimeTimer.Elapsed += new ElapsedEventHandler(OutTimeTimer_Elapsed);
             OutTimeTimer.Enabled = true;
 

@@ -104,6 +104,7 @@ namespace RennoNor.DNA
         private void _fwWizardViewModel_RequestConfirm(Object sender, EventArgs e)
         {
             OutTimeTimer.Interval = 30 * 1000;
+            OutTimeTimer.Elapsed -= new ElapsedEventHandler(OutTimeTimer_Elapsed);
             OutTimeTimer.Elapsed += new ElapsedEventHandler(OutTimeTimer_Elapsed);
             OutTimeTimer.Enabled = true;
         }

@@ -44,6 +44,7 @@ namespace RennoNor.DNA
         private void _rebootWizardViewModel_RequestConfirm(object sender, EventArgs e)
         {
             OutTimeTimer.Interval = 30 * 1000;
+            OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
             OutTimeTimer.Elapsed += OutTimeTimer_Elapsed;
             OutTimeTimer.Enabled = true;
         }

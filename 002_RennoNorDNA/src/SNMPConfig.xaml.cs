@@ -65,8 +65,8 @@ namespace RennoNor.DNA
         void _basicWizardViewModel_RequestConfirm(object sender, EventArgs e)
         {
             OutTimeTimer.Interval = 30 * 1000; //毫秒
-            // Each confirm adds another handler; the timeout handler removes only one, so repeated
-            // confirms can leave extra handlers attached.
+            // Detached first, so a second confirm leaves one handler attached.
+            OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
             OutTimeTimer.Elapsed += OutTimeTimer_Elapsed;
             OutTimeTimer.Enabled = true;
         }
@@ -75,8 +75,8 @@ namespace RennoNor.DNA
         {
             Action action = delegate()
             {
-                // Detached and stopped first, so the reset runs once per handler instead of again
-                // every interval.
+                // Detached and stopped first, so the reset runs once instead of again every
+                // interval.
                 OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
                 OutTimeTimer.Stop();
                 _basicWizardViewModel.BasicConfig.SimpleReset();

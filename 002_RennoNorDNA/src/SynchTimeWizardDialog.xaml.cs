@@ -57,8 +57,8 @@ namespace RennoNor.DNA {
         private void _synchWizardViewModel_RequestConfirm(object sender, System.EventArgs e) {
             OutTimeTimer.Interval = 30000;//30 sec.
 
-            // Each confirm adds another Elapsed handler, and the elapsed handler removes only one,
-            // so repeated confirms leave extra handlers attached.
+            // Detached first, so a second confirm leaves one handler attached.
+            OutTimeTimer.Elapsed -= new ElapsedEventHandler(OutTimeTimer_Elapsed);
             OutTimeTimer.Elapsed += new ElapsedEventHandler(OutTimeTimer_Elapsed);
             OutTimeTimer.Enabled = true;
         }

@@ -112,9 +112,8 @@ namespace RennoNor.DNA.Command
                 define.UserDefineMACAddressType = UserDefineMACAddressTypeMode.MAC;
             };
 
-            // The reset runs on a thread-pool thread, so the property-change notifications are
-            // raised off the UI thread.
-            delUserDefineMAC.BeginInvoke(userdefin, null, null);
+            // The reset runs on the command's own (UI) thread, where the bound entry is read.
+            delUserDefineMAC(userdefin);
         }
 
 

@@ -130,10 +130,9 @@ namespace RennoNor.DNA.Converter
                             if (!status.IsDDPSupported)
                             {
                                 // Without DDP the code selects a CDPStatus resource, e.g. code 5
-                                // looks up "CDPStatus5". TryFindResource returns null for an
-                                // unknown key, and ToString then throws.
+                                // looks up "CDPStatus5"; an unknown code gives the "Error" text.
                                 result = Application.Current.TryFindResource(string.Format("CDPStatus{0}", status.RectCode));
-                                return result.ToString();
+                                return result == null ? Application.Current.FindResource("Error").ToString() : result.ToString();
                             }
                             else
                             {
@@ -215,7 +214,7 @@ namespace RennoNor.DNA.Converter
                             if (status.RectCode == -4)
                             {
                                 result = Application.Current.TryFindResource(string.Format("CDPStatus{0}", status.Extension));
-                                return result.ToString();
+                                return result == null ? Application.Current.FindResource("Error").ToString() : result.ToString();
                             }
                             else
                             {
@@ -320,7 +319,7 @@ namespace RennoNor.DNA.Converter
                         else
                         {
                             result = Application.Current.TryFindResource(string.Format("CDPStatus{0}", status.RectCode));
-                            return result.ToString();
+                            return result == null ? Application.Current.FindResource("Error").ToString() : result.ToString();
                         }
                     }
                     else

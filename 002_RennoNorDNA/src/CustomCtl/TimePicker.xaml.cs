@@ -12,10 +12,12 @@ namespace RennoNor.DNA.CustomCtl
     public partial class TimePicker : UserControl,INotifyPropertyChanged
     {
         /// <summary>
-        /// Registered under the name "ValueStr" with no change callback.
+        /// Registered under the name "ValueStr"; every change, from a binding or XAML too, parses
+        /// Hour, Minute and Second again.
         /// </summary>
         public static readonly DependencyProperty ValueProperty =
-          DependencyProperty.Register("ValueStr", typeof(string), typeof(TimePicker));
+          DependencyProperty.Register("ValueStr", typeof(string), typeof(TimePicker),
+            new PropertyMetadata(null, (d, e) => ((TimePicker)d).SetValueNum()));
 
         public string ValueStr
         {
@@ -25,10 +27,7 @@ namespace RennoNor.DNA.CustomCtl
             }
             set
             {
-                // Hour, Minute and Second are re-parsed only when ValueStr is assigned through
-                // this wrapper; bindings and XAML call SetValue directly and skip it.
                 SetValue(ValueProperty, value);
-                this.SetValueNum();
             }
         }
 
@@ -108,18 +107,20 @@ namespace RennoNor.DNA.CustomCtl
 
         private void SetValueNum()
         {
-            // Needs exactly three colon-separated parts, otherwise nothing changes. Values are not
-            // checked against the Min/Max limits, and when a later part fails to parse the earlier
-            // ones keep their new values: "10:xx:05" sets only Hour.
-            string[] nums = ValueStr.Split(':');
+            // Needs exactly three colon-separated numbers, otherwise nothing changes: "10:xx:05"
+            // sets none of them. Values are not checked against the Min/Max limits.
+            string[] nums = (ValueStr ?? "").Split(':');
 
             if (nums.Length == 3)
             {
                 try
                 {
-                    Hour = Convert.ToInt32(nums[0]);
-                    Minute = Convert.ToInt32(nums[1]);
-                    Second = Convert.ToInt32(nums[2]);
+                    int hr = Convert.ToInt32(nums[0]);
+                    int min = Convert.ToInt32(nums[1]);
+                    int sec = Convert.ToInt32(nums[2]);
+                    Hour = hr;
+                    Minute = min;
+                    Second = sec;
                 }
                 catch {
                 }
@@ -155,8 +156,6 @@ namespace RennoNor.DNA.CustomCtl
                 else
                     Second = newsec;
             }
-            // Writes through SetValue rather than ValueStr, so the fields just set are not parsed
-            // again.
             string str = GetStr(hour) + ":" + GetStr(minute) + ":" + GetStr(second);
             SetValue(ValueProperty, str);
         }

@@ -30,6 +30,10 @@ namespace RennoNor.DNA.View {
         }
 
         private void cb_tftpIP_Loaded(object sender, RoutedEventArgs e) {
+            // Loaded can fire again when the control is reloaded: the list is built once.
+            if (this.cb_tftpIP.Items.Count > 0) {
+                return;
+            }
             List<IPAddress> addressList = MyIPAddress.GetAllLocalAddresses();
 
             // The first non-loopback address is the default choice. It is null when only loopback

@@ -42,6 +42,9 @@ namespace RennoNor.DNA.View
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Loaded fires again when the view is shown again: the list is built once.
+            if (cb_tftpIP.Items.Count > 0)
+                return;
             List<IPAddress> list = MyIPAddress.GetAllLocalAddresses();
             // Loopback addresses are never offered. The first other address becomes the default;
             // with none, the combo box stays unselected.

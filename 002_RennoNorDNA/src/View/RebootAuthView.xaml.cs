@@ -58,7 +58,7 @@ namespace RennoNor.DNA.View
                 if (device.ModelName.ToLower().Contains(filter) ||
                     device.DeviceIP.ToString().ToLower().Contains(filter) ||
                     device.DeviceMAC.ToString().ToLower().Contains(filter) ||
-                    SupportReboot.Contains(filter) ||
+                    SupportReboot.ToLower().Contains(filter) ||
                     (device.SerialNumber != null && device.SerialNumber.ToLower().Contains(filter)))
                     return true;
                 else

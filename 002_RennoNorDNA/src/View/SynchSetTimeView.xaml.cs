@@ -17,9 +17,9 @@ namespace RennoNor.DNA.View
     public partial class SynchSetTimeView : UserControl
     {
         /// <summary>
-        /// Subscribed on the shared LibManager.mSingle for the view's lifetime.
-        /// UserControl_Unloaded removes it again, which works because delegates with the same
-        /// target and method compare equal.
+        /// Subscribed on the shared LibManager.mSingle while the view is loaded: UserControl_Loaded
+        /// subscribes again after an unload, and UserControl_Unloaded removes it, which works
+        /// because delegates with the same target and method compare equal.
         /// </summary>
         public SynchSetTimeView()
         {
@@ -89,10 +89,13 @@ namespace RennoNor.DNA.View
         }
 
         /// <summary>
-        /// Fills the pickers from the DataContext, which must be a SetSystemTimeInfo here.
+        /// Subscribes to the time results (once), then fills the pickers from the DataContext,
+        /// which must be a SetSystemTimeInfo here.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            LibManager.mSingle.ShowSystemTimeResultEvent -= new ShowSystemTimeResultEventHandler(mSingle_ShowSystemTimeResultEvent);
+            LibManager.mSingle.ShowSystemTimeResultEvent += new ShowSystemTimeResultEventHandler(mSingle_ShowSystemTimeResultEvent);
             SetSystemTimeInfo info = this.DataContext as SetSystemTimeInfo;
             timepicker.ValueStr = info.SystemTime_Info.TimeStr;
             picker_start.HourStr = info.SystemTime_Info.DSTStartHour;

@@ -34,8 +34,18 @@ namespace RennoNor.DNA.ViewModel
 			}
 			);
 			// BeginInvoke runs the change on a thread-pool thread and returns without waiting for
-			// it.
-			onchange.BeginInvoke(BasicConfig, null, null);
+			// it; EndInvoke ends the call and writes what it threw to the error log.
+			onchange.BeginInvoke(BasicConfig, ar =>
+			{
+				try
+				{
+					onchange.EndInvoke(ar);
+				}
+				catch (Exception ex)
+				{
+					ErrorLog.Write(ex);
+				}
+			}, null);
 		}
 	}
 }
