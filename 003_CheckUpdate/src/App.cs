@@ -48,8 +48,8 @@ namespace CheckUpdate
         {
             LoadLanguage();
 
-            string m = Assembly.GetExecutingAssembly().GetName().Name;
-            if (IsFirst(m))
+            string appId = Assembly.GetExecutingAssembly().GetName().Name;
+            if (IsFirst(appId))
             {
                 var messageTip = this.FindResource("MessageTip");
 

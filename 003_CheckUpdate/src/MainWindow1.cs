@@ -341,12 +341,12 @@ namespace CheckUpdate
 
                     this.wc.Dispose();
 
-                    bool flag = false;
+                    bool isNewer = false;
                     if (File.Exists(tempxml))
                     {
-                        flag = CheckVersion(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MainWindow1.VersionFile), tempxml);
+                        isNewer = CheckVersion(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MainWindow1.VersionFile), tempxml);
                     }
-                    if (flag)
+                    if (isNewer)
                     {
                         if (this.isManual)
                         {
