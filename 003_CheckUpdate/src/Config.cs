@@ -34,11 +34,8 @@ namespace CheckUpdate
         /// </summary>
         public static string ReadIniValue(string Section, string Key, string _path)
         {
-            string def;
-            int intRes;
             System.Text.StringBuilder buffer = new System.Text.StringBuilder(500);
-            def = "";
-            intRes = GetPrivateProfileString(Section, Key, def, buffer, 500, _path);
+            GetPrivateProfileString(Section, Key, "", buffer, 500, _path);
             return buffer.ToString();
         }
     }

@@ -3,7 +3,6 @@ using System.Windows.Media.Imaging;
 
 namespace CheckUpdate
 {
-    using System;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Ink;
@@ -41,7 +40,7 @@ namespace CheckUpdate
             }
         }
 
-        public void ShowWind(string desc, string title, MessageBoxButton btnoptionm, MessageBoxImage image)
+        public void ShowWind(string desc, string title, MessageBoxButton btnoption, MessageBoxImage image)
         {
             base.Title = title;
             this.tbDesc.Text = desc;
@@ -58,14 +57,13 @@ namespace CheckUpdate
             {
                 uriString = "Images/msg/Alarm.png";
             }
-            BitmapImage image2 = new BitmapImage(new Uri(uriString, UriKind.Relative));
-            this.img.Source = image2;
-            this.option = btnoptionm;
-            if (btnoptionm == MessageBoxButton.OK)
+            this.img.Source = new BitmapImage(new Uri(uriString, UriKind.Relative));
+            this.option = btnoption;
+            if (btnoption == MessageBoxButton.OK)
             {
                 this.btnCancel.Visibility = Visibility.Collapsed;
             }
-            else if (btnoptionm == MessageBoxButton.YesNo)
+            else if (btnoption == MessageBoxButton.YesNo)
             {
                 this.btnOK.Content = Application.Current.FindResource("Message_Yes");
                 this.btnCancel.Content = Application.Current.FindResource("Message_No");
