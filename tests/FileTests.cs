@@ -14,8 +14,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The file jobs (J6 to J8) between the engine, its TFTP server and the stand-in devices
-    /// (DDP v1 10.99.0.11, DDP v2 10.99.0.12, CDP 10.99.0.13).
+    /// The file jobs (firmware upgrade, configuration backup and restore) between the engine, its
+    /// TFTP server and the stand-in devices (DDP v1 10.99.0.11, DDP v2 10.99.0.12, CDP 10.99.0.13).
     /// </summary>
     public class FileTests : IDisposable
     {
