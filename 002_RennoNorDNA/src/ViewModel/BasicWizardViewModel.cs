@@ -10,7 +10,7 @@ using RennoNor.DNA.DNALib;
 namespace RennoNor.DNA.ViewModel
 {
     /// <summary>
-    /// Basic network settings (J4): settings, summary and results. When every selected device is
+    /// Basic network settings: settings, summary and results. When every selected device is
     /// a CDP one, the settings and summary pages are the CDP ones, which edit BasicConfig.CDPConfig.
     /// </summary>
     public class BasicWizardViewModel : WizardPageViewMode<BasicConfigParam>

@@ -7,7 +7,7 @@ using RennoNor.DNA.DNALib;
 namespace RennoNor.DNA.ViewModel
 {
     /// <summary>
-    /// Reboot or reset to factory settings (J9): the devices and their user name and password,
+    /// Reboot or reset to factory settings: the devices and their user name and password,
     /// then the results.
     /// </summary>
     public class RebootWizardViewModel : WizardPageViewMode<RebootParam>

@@ -5,7 +5,7 @@ using RennoNor.DNA.DNALib;
 namespace RennoNor.DNA.ViewModel
 {
     /// <summary>
-    /// SNMP (J11): the state to set, the summary and the results.
+    /// SNMP: the state to set, the summary and the results.
     /// </summary>
     public class SNMPWizardViewModel : WizardPageViewMode<SNMPInfo>
     {
