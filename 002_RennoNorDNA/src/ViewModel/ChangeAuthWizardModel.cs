@@ -18,11 +18,11 @@ namespace RennoNor.DNA.ViewModel
 		{
 			// Both pages are given the same BasicConfig object.
 			ChangeAuthViewModel page1vm = new ChangeAuthViewModel(BasicConfig);
-			ChangeAuthResultViewModel p4vm = new ChangeAuthResultViewModel(BasicConfig);
+			ChangeAuthResultViewModel page2vm = new ChangeAuthResultViewModel(BasicConfig);
 
 			List<WizardPageViewModelBase<ChangeAuthentication>> list = new List<WizardPageViewModelBase<ChangeAuthentication>>();
 			list.Add(page1vm);
-			list.Add(p4vm);
+			list.Add(page2vm);
 			_pages = new ReadOnlyCollection<WizardPageViewModelBase<ChangeAuthentication>>(list);
 		}
 

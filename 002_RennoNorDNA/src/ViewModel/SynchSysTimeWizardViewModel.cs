@@ -37,7 +37,7 @@ namespace RennoNor.DNA.ViewModel
             _pages = new ReadOnlyCollection<WizardPageViewModelBase<SetSystemTimeInfo>>(list);
         }
 
-        static Action<SetSystemTimeInfo> gs = (param) =>
+        static Action<SetSystemTimeInfo> setSystemTime = (param) =>
         {
             LibManager.mSingle.SetSystemTime(param);
         };
@@ -47,7 +47,7 @@ namespace RennoNor.DNA.ViewModel
         /// </summary>
         public override void OnRequestSendParam()
         {
-            gs(BasicConfig);
+            setSystemTime(BasicConfig);
         }
     }
 }

@@ -659,18 +659,18 @@ namespace RennoNor.DNA.ViewModel
             var child1 = new FirmwareUpdateViewModel(this.BasicConfig);
             child1.IsFirstConfigPage = true;
   
-            var child3 = new FirmwareSummaryViewModel(this.BasicConfig);
+            var child2 = new FirmwareSummaryViewModel(this.BasicConfig);
    
-            var child4 = new FirmwareWaitingResultViewModel(this.BasicConfig);
+            var child3 = new FirmwareWaitingResultViewModel(this.BasicConfig);
 
             //SAVE ALL VIEW TO Pages,binding to content in Page
             List<WizardPageViewModelBase<CommonConfigParam>> all = new List<WizardPageViewModelBase<CommonConfigParam>>();
    
             all.Add(child1);
    
-            all.Add(child3);
+            all.Add(child2);
 
-            all.Add(child4);
+            all.Add(child3);
 
             this._pages = new System.Collections.ObjectModel.ReadOnlyCollection<WizardPageViewModelBase<CommonConfigParam>>(all);
         }
