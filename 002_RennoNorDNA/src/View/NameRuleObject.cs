@@ -13,7 +13,7 @@ namespace RennoNor.DNA.View
         {
             // Each BackupNameRuleMode name must be an application resource key; FindResource
             // throws otherwise.
-            return Application.Current.FindResource(((BackupNameRuleMode)this.rulemode).ToString()).ToString();
+            return Application.Current.FindResource(this.rulemode.ToString()).ToString();
         }
 
     }
