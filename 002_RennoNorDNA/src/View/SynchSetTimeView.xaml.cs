@@ -33,7 +33,7 @@ namespace RennoNor.DNA.View
         /// </summary>
         void mSingle_ShowSystemTimeResultEvent(SystemTimeResult result)
         {
-            Action<SystemTimeResult> a = delegate(SystemTimeResult o)
+            Action<SystemTimeResult> showResult = delegate(SystemTimeResult o)
             {
                 Thread.Sleep(5);
                 timepicker.ValueStr = o.SystemTime_Info.TimeStr;
@@ -55,7 +55,7 @@ namespace RennoNor.DNA.View
                     txtServer.Focus();
                 }
             };
-            this.Dispatcher.BeginInvoke(a, result);
+            this.Dispatcher.BeginInvoke(showResult, result);
         }
 
         /// <summary>
@@ -120,9 +120,9 @@ namespace RennoNor.DNA.View
         private void com_offset_Loaded(object sender, RoutedEventArgs e)
         {
             ComboBox cb = sender as ComboBox;
-            List<int> l = new List<int>();
-            l.AddRange(new int[] { 30, 60, 90, 120 });
-            cb.ItemsSource = l;
+            List<int> offsets = new List<int>();
+            offsets.AddRange(new int[] { 30, 60, 90, 120 });
+            cb.ItemsSource = offsets;
         }
 
         /// <summary>
@@ -146,30 +146,28 @@ namespace RennoNor.DNA.View
         /// </summary>
         private void com_startmonth_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            ComboBox cb = sender as ComboBox;
-            List<int> lm = new List<int>();
+            List<int> days = new List<int>();
 
             int maxd = 31;
 
             for (int i = 1; i <= maxd; i++)
             {
-                lm.Add(i);
+                days.Add(i);
             }
-            com_startdate.ItemsSource = lm;
+            com_startdate.ItemsSource = days;
         }
 
         private void com_endmonth_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            ComboBox cb = sender as ComboBox;
-            List<int> lm = new List<int>();
+            List<int> days = new List<int>();
 
             int maxd = 31;
 
             for (int i = 1; i <= maxd; i++)
             {
-                lm.Add(i);
+                days.Add(i);
             }
-            com_enddate.ItemsSource = lm;
+            com_enddate.ItemsSource = days;
         }
     }
 
