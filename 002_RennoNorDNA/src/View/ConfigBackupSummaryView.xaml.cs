@@ -15,9 +15,9 @@ namespace RennoNor.DNA.View {
         /// Selecting the whole password on focus lets typing replace it.
         /// </summary>
         private void PasswordBox_GotFocus(object sender, RoutedEventArgs e) {
-            PasswordBox textBox = sender as PasswordBox;
-            if (textBox.Password != null) {
-                textBox.SelectAll();
+            PasswordBox passwordBox = sender as PasswordBox;
+            if (passwordBox.Password != null) {
+                passwordBox.SelectAll();
             }
         }
         /// <summary>

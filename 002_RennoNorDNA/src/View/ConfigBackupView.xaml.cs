@@ -58,12 +58,12 @@ namespace RennoNor.DNA.View {
             // only once.
             if (this.cb_nameFormat.ItemsSource == null) {
                 // There is one entry per enum name, in declaration order.
-                string[] ss = Enum.GetNames(typeof(BackupNameRuleMode));
+                string[] names = Enum.GetNames(typeof(BackupNameRuleMode));
                 List<NameRuleObject> rules = new List<NameRuleObject>();
-                foreach (string s in ss) {
-                    NameRuleObject obj = new NameRuleObject();
-                    obj.rulemode = (BackupNameRuleMode)Enum.Parse(typeof(BackupNameRuleMode), s);
-                    rules.Add(obj);
+                foreach (string name in names) {
+                    NameRuleObject rule = new NameRuleObject();
+                    rule.rulemode = (BackupNameRuleMode)Enum.Parse(typeof(BackupNameRuleMode), name);
+                    rules.Add(rule);
                 }
                 this.cb_nameFormat.ItemsSource = rules;
             }

@@ -29,8 +29,8 @@ namespace RennoNor.DNA.View
         public bool deviceTextFilter(object o)
         {
             //check an item if meet the textbox text require
-            Execution_Status_Result foo = o as Execution_Status_Result;
-            if (foo == null)
+            Execution_Status_Result device = o as Execution_Status_Result;
+            if (device == null)
                 return false;
             else if (string.IsNullOrWhiteSpace(filter))
                 return true;
@@ -39,11 +39,11 @@ namespace RennoNor.DNA.View
             // A new converter is built on each call. Convert receives the item and its IsExecuting
             // flag as its two values.
             ExecutedStateConvert execStatuconv = new ExecutedStateConvert();
-            string execStatus = execStatuconv.Convert(new object[] { foo, foo.IsExecuting }, typeof(Execution_Status_Result), null, null).ToString();
+            string execStatus = execStatuconv.Convert(new object[] { device, device.IsExecuting }, typeof(Execution_Status_Result), null, null).ToString();
 
-            if (foo.ModelName.ToLower().Contains(filter) ||
-                foo.DeviceIP.ToString().ToLower().Contains(filter) ||
-                foo.DeviceMAC.ToString().ToLower().Contains(filter) ||
+            if (device.ModelName.ToLower().Contains(filter) ||
+                device.DeviceIP.ToString().ToLower().Contains(filter) ||
+                device.DeviceMAC.ToString().ToLower().Contains(filter) ||
                 execStatus.ToLower().Contains(filter)
                 )
                 return true;
@@ -60,14 +60,14 @@ namespace RennoNor.DNA.View
         /// <param name="e"></param>
         private void tx_Search_TextChanged(object sender, TextChangedEventArgs e)
         {
-            ICollectionView cvTasks;
+            ICollectionView view;
             if (sender == tx_SearchSDv)
             {
-                cvTasks = CollectionViewSource.GetDefaultView(resultGrid.ItemsSource);
+                view = CollectionViewSource.GetDefaultView(resultGrid.ItemsSource);
             }
             else
             {
-                cvTasks = CollectionViewSource.GetDefaultView(resultGrid.ItemsSource);
+                view = CollectionViewSource.GetDefaultView(resultGrid.ItemsSource);
             }
 
             // This is stored before Filter is assigned, because assigning Filter refreshes the
@@ -78,11 +78,11 @@ namespace RennoNor.DNA.View
             // filtering off.
             if (string.IsNullOrWhiteSpace(filter))
             {
-                cvTasks.Filter = null;
+                view.Filter = null;
             }
             else
             {
-                cvTasks.Filter = deviceTextFilter;
+                view.Filter = deviceTextFilter;
             }
         }
     }

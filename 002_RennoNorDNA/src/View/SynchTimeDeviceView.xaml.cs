@@ -31,19 +31,19 @@ namespace RennoNor.DNA.View
         public bool deviceTextFilter(object o)
         {
             //check an item if meet the textbox text require
-            DDPDeviceInfo foo = o as DDPDeviceInfo;
-            if (foo == null)
+            DDPDeviceInfo device = o as DDPDeviceInfo;
+            if (device == null)
                 return false;
             else if (string.IsNullOrEmpty(filter))
                 return true;
 
             // The lowercased text is stored back into the field. Later calls leave it unchanged.
             filter = filter.ToLower();
-            if (foo.ModelName.ToLower().Contains(filter) ||
-                foo.DeviceIP.ToString().ToLower().Contains(filter) ||
-                foo.DeviceMAC.ToString().ToLower().Contains(filter) ||
-                foo.DateTime.ToLower().Contains(filter) ||
-                ((foo.SerialNumber != null) && foo.SerialNumber.ToLower().Contains(filter))
+            if (device.ModelName.ToLower().Contains(filter) ||
+                device.DeviceIP.ToString().ToLower().Contains(filter) ||
+                device.DeviceMAC.ToString().ToLower().Contains(filter) ||
+                device.DateTime.ToLower().Contains(filter) ||
+                ((device.SerialNumber != null) && device.SerialNumber.ToLower().Contains(filter))
                 )
                 return true;
             else
@@ -59,14 +59,14 @@ namespace RennoNor.DNA.View
         /// <param name="e"></param>
         private void tx_Search_TextChanged(object sender, TextChangedEventArgs e)
         {
-            ICollectionView cvTasks;
+            ICollectionView view;
             if (sender == tx_SearchSDv)
             {
-                cvTasks = CollectionViewSource.GetDefaultView(deviceGrid.ItemsSource);
+                view = CollectionViewSource.GetDefaultView(deviceGrid.ItemsSource);
             }
             else
             {
-                cvTasks = CollectionViewSource.GetDefaultView(deviceGrid.ItemsSource);
+                view = CollectionViewSource.GetDefaultView(deviceGrid.ItemsSource);
             }
 
             // This must come first, because assigning Filter refreshes the view and runs the
@@ -76,11 +76,11 @@ namespace RennoNor.DNA.View
             if (string.IsNullOrEmpty(filter))
             {
                 // A null Filter turns filtering off instead of running the predicate on each item.
-                cvTasks.Filter = null;
+                view.Filter = null;
             }
             else
             {
-                cvTasks.Filter = deviceTextFilter;
+                view.Filter = deviceTextFilter;
             }
         }
     }
