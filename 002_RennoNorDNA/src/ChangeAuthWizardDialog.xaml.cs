@@ -10,7 +10,7 @@ using RennoNor.DNA.ViewModel;
 namespace RennoNor.DNA
 {
     /// <summary>
-    /// Changes the ID and password of the selected devices (J5).
+    /// Changes the ID and password of the selected devices.
     /// </summary>
     public partial class ChangeAuthWizardDialog : Window
     {

@@ -15,8 +15,8 @@ using RennoNor.DNA.ViewModel;
 namespace RennoNor.DNA
 {
     /// <summary>
-    /// Firmware upgrade (J6, FirmwareWizardView) or configuration restore (J8,
-    /// ConfigRenewWizardView) of the selected devices; backup is ConfigBackupDialog.
+    /// Firmware upgrade (FirmwareWizardView) or configuration restore (ConfigRenewWizardView)
+    /// of the selected devices; backup is ConfigBackupDialog.
     /// </summary>
     public partial class FirmwareWizardDialog : Window
     {

@@ -10,7 +10,7 @@ using RennoNor.DNA.ViewModel;
 namespace RennoNor.DNA
 {
     /// <summary>
-    /// Reboots the selected devices, or resets them to factory settings (J9).
+    /// Reboots the selected devices, or resets them to factory settings.
     /// </summary>
     public partial class RebootWizardDialog : Window
     {
