@@ -144,7 +144,7 @@ namespace RennoNor.DNA
         /// Copies item by item by index, so maclist needs at least as many entries as
         /// UserDefineMACList.
         /// </summary>
-        void mSingle_ShowUserDefinMACAddressEvent(string mac, System.Collections.ObjectModel.ObservableCollection<UserDefineMAC> obj)
+        void mSingle_ShowUserDefinMACAddressEvent(string mac, System.Collections.ObjectModel.ObservableCollection<UserDefineMAC> list)
         {
             this.Dispatcher.Invoke(new Action<ObservableCollection<UserDefineMAC>>(delegate(ObservableCollection<UserDefineMAC> maclist)
             {
@@ -156,7 +156,7 @@ namespace RennoNor.DNA
                         this._asvWizardViewModel.BasicConfig.UserDefineMACList[i].Copy(maclist[i]);
                     }
                 }
-            }), obj);
+            }), list);
         }
 
         void _asvWizardViewModel_RequestClose(object sender, EventArgs e)
@@ -182,18 +182,18 @@ namespace RennoNor.DNA
                 if (_asvWizardViewModel.BasicConfig != null &&
                 _asvWizardViewModel.BasicConfig.ExecuteList != null)
                 {
-                    bool flag = true;
+                    bool noneExecuting = true;
                     foreach (ASVExecution_StatusInfo item in _asvWizardViewModel.BasicConfig.ExecuteList)
                     {
                         foreach (Execution_Status subitem in item.ExecuteList)
                         {
                             if (subitem.IsExecuting)
                             {
-                                flag = false;
+                                noneExecuting = false;
                             }
                         }
                     }
-                    if (!flag)
+                    if (!noneExecuting)
                     {
                         MessageWindow win = new MessageWindow(this);
                         win.ShowWind(Application.Current.FindResource("Message_Inform").ToString(), Application.Current.FindResource("Message_InformTitle").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question);

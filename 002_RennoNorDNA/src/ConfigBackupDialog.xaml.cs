@@ -93,8 +93,8 @@ namespace RennoNor.DNA
         /// </summary>
         private void MyTransfer_OnTransfer(object sender, CodePlex.JPMikkers.TFTP.TFTPTransferingEventArgs e)
         {
-            UpdateProcessHandler int_Event = new UpdateProcessHandler(UpdateTransferProcess);
-            this.Dispatcher.BeginInvoke(int_Event, e);
+            UpdateProcessHandler handler = new UpdateProcessHandler(UpdateTransferProcess);
+            this.Dispatcher.BeginInvoke(handler, e);
         }
 
         /// <summary>
@@ -157,16 +157,16 @@ namespace RennoNor.DNA
         /// </summary>
         private void ExecuteNext()
         {
-            var tmpFlag = true;
+            var allStarted = true;
             foreach (var o in _fwWizardViewModel.BasicConfig.ExecuteList)
             {
                 if (o.IsExecuting == ExecutionStatusMode.NotExecuting)
                 {
-                    tmpFlag = false;
+                    allStarted = false;
                 }
             }
 
-            if (!tmpFlag)
+            if (!allStarted)
             {
                 LibManager.mSingle.SendCommonConfig(_fwWizardViewModel.BasicConfig);
             }

@@ -137,11 +137,11 @@ namespace RennoNor.DNA
         /// and gets 28 spaces; two characters taking 2 bytes each get 26. Text wider than the
         /// column is written in full.
         /// </summary>
-        private void AddText(string temp, StringBuilder rowstr, int totallenght)
+        private void AddText(string text, StringBuilder rowstr, int totallenght)
         {
-            byte[] data = Encoding.Default.GetBytes(temp);
-            var datalen = temp.Length + totallenght - data.Length;
-            var middelstr = temp.PadRight(datalen);
+            byte[] data = Encoding.Default.GetBytes(text);
+            var datalen = text.Length + totallenght - data.Length;
+            var middelstr = text.PadRight(datalen);
           
             rowstr.AppendFormat("|{0}", middelstr);
         }

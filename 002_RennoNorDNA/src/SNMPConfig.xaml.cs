@@ -129,16 +129,16 @@ namespace RennoNor.DNA
                 {
                     if(_basicWizardViewModel.BasicConfig.ExecuteList != null)
                     {
-                        bool send = true;
+                        bool noneExecuting = true;
                         foreach (var item in _basicWizardViewModel.BasicConfig.ExecuteList)
                         {
                             if (item.IsExecuting)
                             {
-                                send = false;
+                                noneExecuting = false;
                             }
                         }
 
-                        if (!send)
+                        if (!noneExecuting)
                         {
                             MessageWindow mw = new MessageWindow(this);
                             mw.ShowWind(Application.Current.FindResource("Message_Inform").ToString().ToString(), Application.Current.FindResource("Message_InformTitle").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question);

@@ -31,11 +31,11 @@ namespace RennoNor.DNA {
             var selectedDevices = DDPDeviceCaches.Single.GetSelectedDevice();
             // Counts time reads already requested, so the current time is read from the first
             // selected device that supports it and from no other.
-            int acc = 0;
+            int timeReads = 0;
             foreach (var device in selectedDevices) {
-                if (device.OptionFunction.IsSupportTime && acc == 0) {
+                if (device.OptionFunction.IsSupportTime && timeReads == 0) {
                     LibManager.mSingle.GetSystemTime(device);
-                    acc++;
+                    timeReads++;
                 }
                 // Every selected device gets a result row, including those that cannot report the
                 // time.

@@ -21,12 +21,12 @@ namespace RennoNor.DNA.Command
         }
 
         private void LinkMethod(
-             MacAddress linkurl)
+             MacAddress deviceMAC)
         {
             // The device lookup and browser launch run on a thread-pool thread through
             // BeginInvoke, so the UI never waits. All exceptions are swallowed, and an unknown
             // device simply does nothing.
-            Action<MacAddress> livingTest = delegate(MacAddress mac)
+            Action<MacAddress> openWebPage = delegate(MacAddress mac)
             {
                 try
                 {
@@ -40,30 +40,30 @@ namespace RennoNor.DNA.Command
                 catch (Exception) { }
             };
 
-            livingTest.BeginInvoke(linkurl, null, null);
+            openWebPage.BeginInvoke(deviceMAC, null, null);
         }
     }
 
     public class BrowseCommand
     {
-        private RelayCommand<ReplyStatusInfo> _deleteCommand;
+        private RelayCommand<ReplyStatusInfo> _addFileCommand;
          public ICommand AddFileCommand
         {
             get
             {
-                if (_deleteCommand == null)
-                    _deleteCommand = new RelayCommand<ReplyStatusInfo>(o => this.BrowseFile(o));
+                if (_addFileCommand == null)
+                    _addFileCommand = new RelayCommand<ReplyStatusInfo>(o => this.BrowseFile(o));
 
-                return _deleteCommand;
+                return _addFileCommand;
             }
         }
 
         private void BrowseFile(
-              ReplyStatusInfo userdefin)
+              ReplyStatusInfo row)
         {
             // Runs synchronously with Invoke rather than BeginInvoke, because
             // OpenFileDialog.ShowDialog needs the calling STA UI thread.
-            Action<ReplyStatusInfo> browsePath = delegate(ReplyStatusInfo define)
+            Action<ReplyStatusInfo> browsePath = delegate(ReplyStatusInfo info)
             {
                 Microsoft.Win32.OpenFileDialog myOpenDlg = new Microsoft.Win32.OpenFileDialog();
                 myOpenDlg.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -75,11 +75,11 @@ namespace RennoNor.DNA.Command
                 // chosen. Cancel leaves FileNameOrURL unchanged.
                 if (result != null && (bool)result)
                 {
-                    define.FileNameOrURL = myOpenDlg.FileName;
+                    info.FileNameOrURL = myOpenDlg.FileName;
                 }
             };
 
-            browsePath.Invoke(userdefin);
+            browsePath.Invoke(row);
         }
 
     }
@@ -128,8 +128,8 @@ namespace RennoNor.DNA.Command
             // and empty entries return false.
             if (o is UserDefineMAC)
             {
-                UserDefineMAC temp = o as UserDefineMAC;
-                if (!string.IsNullOrEmpty(temp.UserDefineMACAddress))
+                UserDefineMAC entry = o as UserDefineMAC;
+                if (!string.IsNullOrEmpty(entry.UserDefineMACAddress))
                 {
                     return true;
                 }
