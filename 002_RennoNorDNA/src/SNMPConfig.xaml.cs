@@ -141,7 +141,7 @@ namespace RennoNor.DNA
                         if (!noneExecuting)
                         {
                             MessageWindow mw = new MessageWindow(this);
-                            mw.ShowWind(Application.Current.FindResource("Message_Inform").ToString().ToString(), Application.Current.FindResource("Message_InformTitle").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                            mw.ShowWind(Application.Current.FindResource("Message_Inform").ToString(), Application.Current.FindResource("Message_InformTitle").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question);
                             if (mw.result != MessageBoxResult.OK)
                             {
                                 e.Cancel = true;

@@ -27,8 +27,7 @@ namespace RennoNor.DNA.Converter
             Int32 intValue = (Int32)value;
             if (intValue != -1)
             {
-                UserDefineAddressCategoryMode result = (UserDefineAddressCategoryMode)(Byte)intValue;
-                return result;
+                return (UserDefineAddressCategoryMode)(Byte)intValue;
             }
             else
             {

@@ -13,8 +13,7 @@ namespace RennoNor.DNA.Converter
         public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
         {
             PriorityMode enumValue = (PriorityMode)value;
-            Byte result = (Byte)enumValue;
-            return result;
+            return (Byte)enumValue;
             
         }
 
@@ -27,8 +26,7 @@ namespace RennoNor.DNA.Converter
             Int32 intValue = (Int32)value;
             if (intValue != -1)
             {
-                PriorityMode result = (PriorityMode)(Byte)intValue;
-                return result;
+                return (PriorityMode)(Byte)intValue;
             }
             else
             {
