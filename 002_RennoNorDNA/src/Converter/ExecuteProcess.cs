@@ -78,7 +78,7 @@ namespace RennoNor.DNA.Converter
             {
                 // IsExecuting values 0 and 1 both count as still running. Only other values move
                 // on to the result checks.
-                if (status.IsExecuting == 0 ||status.IsExecuting == 1 )
+                if (status.IsExecuting == ExecutionStatusMode.NotExecuting ||status.IsExecuting == ExecutionStatusMode.Executing )
                 {
                     image = Application.Current.FindResource("ExecuteWait") as ImageBrush;
                 }
@@ -136,12 +136,12 @@ namespace RennoNor.DNA.Converter
                             }
                             else
                             {
-                                if (status.RectCode == 2)
+                                if (status.RectCode == (int)RetCodeType.ReplyFailInAuthorization)
                                 {
                                     result = Application.Current.TryFindResource("RecCode2");
                                     return result.ToString();
                                 }
-                                else if (status.RectCode == 3)
+                                else if (status.RectCode == (int)RetCodeType.ReplyNoSupport)
                                 {
                                     result = Application.Current.TryFindResource("RecCode3");
                                     return result.ToString();
@@ -218,12 +218,12 @@ namespace RennoNor.DNA.Converter
                             }
                             else
                             {
-                                if (status.RectCode == 2)
+                                if (status.RectCode == (int)RetCodeType.ReplyFailInAuthorization)
                                 {
                                     result = Application.Current.TryFindResource("RecCode2");
                                     return result.ToString();
                                 }
-                                else if (status.RectCode == 3)
+                                else if (status.RectCode == (int)RetCodeType.ReplyNoSupport)
                                 {
                                     result = Application.Current.TryFindResource("RecCode3");
                                     return result.ToString();
@@ -270,11 +270,11 @@ namespace RennoNor.DNA.Converter
             {
                 // 0 means queued. 1 shows processing unless the reply is already UnderProcessing,
                 // which goes on to the converter so the progress text is appended.
-                if (status.IsExecuting == 0)
+                if (status.IsExecuting == ExecutionStatusMode.NotExecuting)
                 {
                     return Application.Current.FindResource("Result_Wait").ToString();
                 }
-                else if ((status.IsExecuting == 1) && status.ReplyStatus != ReplyStatusMode.UnderProcessing)
+                else if ((status.IsExecuting == ExecutionStatusMode.Executing) && status.ReplyStatus != ReplyStatusMode.UnderProcessing)
                 {
                     return Application.Current.FindResource("Result_Processing").ToString();
                 }
@@ -324,12 +324,12 @@ namespace RennoNor.DNA.Converter
                     }
                     else
                     {
-                        if (status.RectCode == 2)
+                        if (status.RectCode == (int)RetCodeType.ReplyFailInAuthorization)
                         {
                             result = Application.Current.TryFindResource("RecCode2");
                             return result.ToString();
                         }
-                        else if (status.RectCode == 3)
+                        else if (status.RectCode == (int)RetCodeType.ReplyNoSupport)
                         {
                             result = Application.Current.TryFindResource("RecCode3");
                             return result.ToString();
