@@ -6,7 +6,7 @@ using RennoNor.DNA.Common;
 namespace RennoNor.DNA.DNALib
 {
     /// <summary>
-    /// The setting jobs (J4, J5, J9 to J12). Each command goes to one device; its reply raises
+    /// The setting jobs. Each command goes to one device; its reply raises
     /// ShowSettingResultEvent (Command: the command's OPCode) or, for a query, the query's event.
     /// A setting's body starts with the 128-byte authentication block (DDPAuthentication); DDP
     /// numbers are big-endian.
@@ -14,7 +14,7 @@ namespace RennoNor.DNA.DNALib
     public partial class LibManager
     {
         /// <summary>
-        /// J4, to every row: DDP v1 SetBasicInformation, DDP v2 SetDeviceInformation,
+        /// To every row: DDP v1 SetBasicInformation, DDP v2 SetDeviceInformation,
         /// SetIPV4Address (and SetIPV6Address), CDP CDPSetBasicSettingData; one step per command.
         /// With DDP rows among them the wizard showed the DDP pages, which fill no CDPConfig: the
         /// CDP rows then end at once as a command error, with nothing sent.
@@ -58,7 +58,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J5: ChangeIDAndPassword to every row; body: the current authentication, then the new
+        /// ChangeIDAndPassword to every row; body: the current authentication, then the new
         /// (user 64 + password 64).
         /// </summary>
         public void ChangeAuthentication(ChangeAuthentication param)
@@ -72,7 +72,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J9: Reboot, or ResetToFactorySettings, to every row, in the form RebootPacket picks.
+        /// Reboot, or ResetToFactorySettings, to every row, in the form RebootPacket picks.
         /// </summary>
         public void SendReboot(RebootParam param)
         {
@@ -114,7 +114,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J10: GetSystemDatetime, no body; the reply raises ShowSystemTimeResultEvent.
+        /// GetSystemDatetime, no body; the reply raises ShowSystemTimeResultEvent.
         /// </summary>
         public void GetSystemTime(DDPDeviceInfo device)
         {
@@ -122,7 +122,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J10: SetSystemDatetime to every row; body: authentication, then SystemTimeInfo.ToBytes.
+        /// SetSystemDatetime to every row; body: authentication, then SystemTimeInfo.ToBytes.
         /// </summary>
         public void SetSystemTime(SetSystemTimeInfo param)
         {
@@ -135,7 +135,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J11: GetSNMPConfiguration, no body; the reply raises ShowSNMPConfigurationEvent.
+        /// GetSNMPConfiguration, no body; the reply raises ShowSNMPConfigurationEvent.
         /// </summary>
         public void GetSNMPConfig(DDPDeviceInfo device)
         {
@@ -143,7 +143,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J11: SNMPConfiguration to every row; body: authentication, then the state (u8).
+        /// SNMPConfiguration to every row; body: authentication, then the state (u8).
         /// </summary>
         public void SendSNMPConfig(SNMPInfo param)
         {
@@ -155,7 +155,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J12: GetASVConfiguration, no body; the reply raises ShowASVConfigurationEvent.
+        /// GetASVConfiguration, no body; the reply raises ShowASVConfigurationEvent.
         /// </summary>
         public void GetASVConfig(Execution_Status_Result device)
         {
@@ -163,7 +163,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J12: GetUserDefineMAC, no body; the reply raises ShowUserDefinMACAddressEvent.
+        /// GetUserDefineMAC, no body; the reply raises ShowUserDefinMACAddressEvent.
         /// </summary>
         public void GetUserDefineMAC(Execution_Status_Result device)
         {
@@ -171,7 +171,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J12: deletes one user-defined MAC from a device (UserDefineMAC, DelDefine).
+        /// Deletes one user-defined MAC from a device (UserDefineMAC, DelDefine).
         /// </summary>
         public void DelUserDefineMACList(MacAddress mac, MyIPAddress ip, ushort ddpVersion, string subVersion, DDPAuthentication auth, UserDefineMAC item)
         {
@@ -179,7 +179,7 @@ namespace RennoNor.DNA.DNALib
         }
 
         /// <summary>
-        /// J12, to every row: SetASVConfiguration, then, when UserDefineMACList has entries with an
+        /// To every row: SetASVConfiguration, then, when UserDefineMACList has entries with an
         /// address, UserDefineMAC (AddDefine) with them; one step each. currentDic, the settings
         /// read from the device, is not needed: the port list is always sent as text.
         /// </summary>

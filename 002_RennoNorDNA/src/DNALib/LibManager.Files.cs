@@ -8,7 +8,7 @@ using RennoNor.DNA.Common;
 namespace RennoNor.DNA.DNALib
 {
     /// <summary>
-    /// The file jobs over TFTP (J6 firmware upgrade, J7 configuration backup, J8 restore). The
+    /// The file jobs over TFTP (firmware upgrade, configuration backup, restore). The
     /// tool's TFTP server (Transfer) is started and its root set by the caller.
     /// </summary>
     public partial class LibManager
