@@ -113,10 +113,10 @@ namespace RennoNor.DNA.DNALib
             ddpRemoteList = new List<IPEndPoint>();
             m_receiveMethod = new ReceiveMethod();
             //初始化ddp封包目的IP
-            ddpRemote = new IPEndPoint(IPAddress.Broadcast, 62976);
+            ddpRemote = new IPEndPoint(IPAddress.Broadcast, Contast.DDPClientPort);
             // ff02::1 is the link-local all-nodes group, the IPv6 counterpart of the IPv4
             // broadcast.
-            ddpV6Remote = new IPEndPoint(IPAddress.Parse("ff02::1"), 62976);
+            ddpV6Remote = new IPEndPoint(IPAddress.Parse(Contast.DDPIPV6MultiCastAddress), Contast.DDPClientPort);
 
             List<UdpClient> UdpListv4 = new List<UdpClient>();
             List<UdpClient> UdpListv6 = new List<UdpClient>();
@@ -134,8 +134,7 @@ namespace RennoNor.DNA.DNALib
                 receiveThreadList = new List<ReceiveThreadClass>();
                 foreach (IPAddress ip in localiplist)
                 {
-                    IPAddress LocalIPClass = ip;
-                    if (IPAddress.IsLoopback(LocalIPClass))
+                    if (IPAddress.IsLoopback(ip))
                         continue;
 
                     // Every adapter binds the same local port 62992. An address that cannot be
@@ -143,7 +142,7 @@ namespace RennoNor.DNA.DNALib
                     UdpClient client;
                     try
                     {
-                        client = new UdpClient(new IPEndPoint(LocalIPClass, 62992));
+                        client = new UdpClient(new IPEndPoint(ip, Contast.DDPServerPort));
                     }
                     catch (SocketException ex)
                     {
@@ -152,7 +151,7 @@ namespace RennoNor.DNA.DNALib
                     }
 
 
-                    if (LocalIPClass.AddressFamily == AddressFamily.InterNetwork)
+                    if (ip.AddressFamily == AddressFamily.InterNetwork)
                     {
                         isOnlyIPv6 = false;
                         UdpListv4.Add(client);
@@ -163,7 +162,7 @@ namespace RennoNor.DNA.DNALib
                         receiveThreadList.Add(receiveThread);
 
                     }
-                    else if (LocalIPClass.IsIPv6LinkLocal)
+                    else if (ip.IsIPv6LinkLocal)
                     {
                         UdpListv6.Add(client);
                     }
@@ -182,8 +181,7 @@ namespace RennoNor.DNA.DNALib
 
             foreach (IPAddress ip in localiplist)
             {
-                IPAddress LocalIPClass = ip;
-                if (LocalIPClass.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(LocalIPClass))
+                if (ip.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(ip))
                 {
                     isOnlyIPv6 = false;
                 }
@@ -198,7 +196,7 @@ namespace RennoNor.DNA.DNALib
                     // Joining the group lets this socket receive traffic sent to ff02::1. If one
                     // join fails, the remaining adapters are skipped, but threads already started
                     // keep running.
-                    UdpListv6[i].JoinMulticastGroup(IPAddress.Parse("ff02::1"));
+                    UdpListv6[i].JoinMulticastGroup(IPAddress.Parse(Contast.DDPIPV6MultiCastAddress));
                     ReceiveThreadClass receiveThread = new ReceiveThreadClass(UdpListv6[i]);
                     receiveThread.ReceivedData += new ReceiveDataEventHandler(receiveThread_ReceivedData);
                     receiveThread.Start();
@@ -447,7 +445,7 @@ namespace RennoNor.DNA.DNALib
                     {
                         // The group is dropped while the socket is still open, because Close comes
                         // next.
-                        multiReceiveThreadList[i].Client.DropMulticastGroup(IPAddress.Parse("ff02::1"));
+                        multiReceiveThreadList[i].Client.DropMulticastGroup(IPAddress.Parse(Contast.DDPIPV6MultiCastAddress));
                     }
                     catch
                     {
