@@ -17,23 +17,23 @@ namespace RennoNor.DNA.DNALib
 
         public static GetPortNumberData Parse(byte[] packet, int offset)
         {
-            GetPortNumberData period = new GetPortNumberData();
+            GetPortNumberData result = new GetPortNumberData();
             // A packet of exactly 38 bytes is left unparsed, so the result keeps zero entries and
             // an empty list.
-            if (packet.Length != 38)
+            if (packet.Length != DDPHeader.HeaderLength)
             {
-                period.NumberOfEntries = Utility.GetByte(packet, ref offset);     
+                result.NumberOfEntries = Utility.GetByte(packet, ref offset);     
                 // The count byte drives the loop, so a count larger than the remaining bytes reads
                 // past the packet end.
-                for (int i = 0; i < period.NumberOfEntries; i++)
+                for (int i = 0; i < result.NumberOfEntries; i++)
                 {
                     PortEntry entity = new PortEntry();
                     entity.UnitIdentifier = Utility.GetByte(packet, ref offset);
                     entity.PortNumber = Utility.GetByte(packet, ref offset);
-                    period.PortEntry.Add(entity);
+                    result.PortEntry.Add(entity);
                 }
             }
-            return period;
+            return result;
         }
     }
 
