@@ -81,7 +81,7 @@ namespace RennoNor.DNA.DNALib
             buffer.AddRange(CDPheader.ToBytes());
 
             // The password fills a 9-byte field right after the header.
-            Utility.AppendBytes(pass, 9, ref buffer);
+            Utility.AppendBytes(pass, (ushort)ParameterIdType.OldPassword, ref buffer);
 
             return buffer.ToArray();
 

@@ -108,20 +108,20 @@ using System.Collections.Generic;
 
             // Each field is appended with its numeric tag; the tag, not the position, identifies
             // the field, and the password goes out under both tag 9 and tag 25.
-            Utility.AppendBytes(OldPass, 9, ref _result);
-            Utility.AppendBytes(ProductName, 1, ref _result);
-            Utility.AppendBytes(SystemName, 2, ref _result);
-            Utility.AppendBytes(Location, 3, ref _result);
-            Utility.AppendBytes(DeviceIP.GetAddressBytes(), 4, ref _result);
-            Utility.AppendBytes(NetMask.GetAddressBytes(), 5, ref _result);
-            Utility.AppendBytes(GateWay.GetAddressBytes(), 6, ref _result);
-            Utility.AppendBytes(GroupTimer, 22, ref _result);
-            Utility.AppendBytes(IPMode, 10, ref _result);
-            Utility.AppendBytes(HTTPPort, 21, ref _result);
-            Utility.AppendBytes(TrapIP.GetAddressBytes(), 7, ref _result);
-            Utility.AppendBytes(OldPass, 25, ref _result);
-            Utility.AppendBytes(100u, 27, ref _result);
-            Utility.AppendBytes(170u, 28, ref _result);
+            Utility.AppendBytes(OldPass, (ushort)ParameterIdType.OldPassword, ref _result);
+            Utility.AppendBytes(ProductName, (ushort)ParameterIdType.ProductName, ref _result);
+            Utility.AppendBytes(SystemName, (ushort)ParameterIdType.SystemName, ref _result);
+            Utility.AppendBytes(Location, (ushort)ParameterIdType.Location, ref _result);
+            Utility.AppendBytes(DeviceIP.GetAddressBytes(), (ushort)ParameterIdType.IPAddress, ref _result);
+            Utility.AppendBytes(NetMask.GetAddressBytes(), (ushort)ParameterIdType.NetMask, ref _result);
+            Utility.AppendBytes(GateWay.GetAddressBytes(), (ushort)ParameterIdType.Gateway, ref _result);
+            Utility.AppendBytes(GroupTimer, (ushort)ParameterIdType.GroupTimer, ref _result);
+            Utility.AppendBytes(IPMode, (ushort)ParameterIdType.IPMode, ref _result);
+            Utility.AppendBytes(HTTPPort, (ushort)ParameterIdType.HTTPPort, ref _result);
+            Utility.AppendBytes(TrapIP.GetAddressBytes(), (ushort)ParameterIdType.TrapIPAddress, ref _result);
+            Utility.AppendBytes(OldPass, (ushort)ParameterIdType.LLDPAuthenkey, ref _result);
+            Utility.AppendBytes(100u, (ushort)ParameterIdType.UPGRADE_DELAY_TIME, ref _result);
+            Utility.AppendBytes(170u, (ushort)ParameterIdType.UPGRADE_REBOOT_TIME, ref _result);
             return _result.ToArray();
         }
     }
