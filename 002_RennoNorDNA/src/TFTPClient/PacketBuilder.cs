@@ -16,18 +16,17 @@ namespace TFTPClient
 			byte[] Request;
 
 			string Operation = Mode.ToString().ToLower();
-			string _BlockSize = BlockSize.ToString();
 			string Zero = "\0"; // 0
 
 			switch (OpCode)
 			{
 
 				case TFTPSession.OpCodes.RRQ:
-					RequestString = Zero + (char)1;
+					RequestString = Zero + (char)TFTPSession.OpCodes.RRQ;
 					break;
 
 				case TFTPSession.OpCodes.WRQ:
-					RequestString = Zero + (char)2;
+					RequestString = Zero + (char)TFTPSession.OpCodes.WRQ;
 					break;
 
 
@@ -50,11 +49,7 @@ namespace TFTPClient
 		/// </summary>
 		public byte[] Ack(int Block1, int Block2)
 		{
-			byte[] Packet;
-
-			Packet = new byte[] { 0, 4, (byte)Block1, (byte)Block2 };
-
-			return Packet;
+			return new byte[] { 0, (byte)TFTPSession.OpCodes.ACK, (byte)Block1, (byte)Block2 };
 		}
 
 		public byte[] Data(byte[] SendData, int Block1, int Block2)
@@ -64,7 +59,7 @@ namespace TFTPClient
 
 
 			Packet = new byte[SendData.Length + 4];
-			Packet[1] = 3;
+			Packet[1] = (byte)TFTPSession.OpCodes.DATA;
 			Packet[2] = (byte)Block1;
 			Packet[3] = (byte)Block2;
 
@@ -83,27 +78,25 @@ namespace TFTPClient
 		public int[] IncrementBock(byte[] ReceivedData, int[] Block)
 		{
 
-			int[] CurrentBlock = Block;
-
 			if (ReceivedData[3] == 255)
 			{
 				if (ReceivedData[2] < 255)
 				{
-					CurrentBlock[0] = ReceivedData[2] + 1;
-					CurrentBlock[1] = 0;
+					Block[0] = ReceivedData[2] + 1;
+					Block[1] = 0;
 
 				}
 				else
 				{
-					CurrentBlock[0] = 0;
-					CurrentBlock[1] = 0;
+					Block[0] = 0;
+					Block[1] = 0;
 				}
 			}
 			else
 			{
-				CurrentBlock[1] = ReceivedData[3] + 1;
+				Block[1] = ReceivedData[3] + 1;
 			}
-			return CurrentBlock;
+			return Block;
 		}
 	}
 }
