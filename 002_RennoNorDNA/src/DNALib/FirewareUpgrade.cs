@@ -80,7 +80,7 @@ namespace RennoNor.DNA.DNALib
 
             buffer.AddRange(CDPheader.ToBytes());
 
-            // The password fills a 9-byte field right after the header.
+            // The password follows the header as its OldPassword record.
             Utility.AppendBytes(pass, (ushort)ParameterIdType.OldPassword, ref buffer);
 
             return buffer.ToArray();
