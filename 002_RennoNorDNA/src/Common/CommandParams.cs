@@ -57,7 +57,7 @@ namespace RennoNor.DNA.Common
     }
 
     /// <summary>
-    /// The basic network settings (J4): DDP v1 devices get SetBasicInformation, DDP v2 devices
+    /// The basic network settings: DDP v1 devices get SetBasicInformation, DDP v2 devices
     /// SetDeviceInformation, SetIPV4Address and, when the IPv6 tab sets anything (an address,
     /// DHCPv6, IPv6 turned off or IPv6 DNS servers), SetIPV6Address; CDP devices get CDPConfig.
     /// Addresses are held as the text the page edits.
@@ -302,7 +302,7 @@ namespace RennoNor.DNA.Common
     }
 
     /// <summary>
-    /// Change ID and password (J5): the current user and password, and the new ones.
+    /// Change ID and password: the current user and password, and the new ones.
     /// </summary>
     public class ChangeAuthentication : ExecuteParam<Execution_Status_Result>
     {
@@ -347,7 +347,7 @@ namespace RennoNor.DNA.Common
     }
 
     /// <summary>
-    /// Time, NTP, time zone and daylight saving (J10) for every device of ExecuteList.
+    /// Time, NTP, time zone and daylight saving for every device of ExecuteList.
     /// </summary>
     public class SetSystemTimeInfo : ExecuteParam<Execution_Status_Result>
     {
@@ -375,7 +375,7 @@ namespace RennoNor.DNA.Common
     }
 
     /// <summary>
-    /// The SNMP state (J11) for every device of ExecuteList.
+    /// The SNMP state for every device of ExecuteList.
     /// </summary>
     public class SNMPInfo : ExecuteParam<Execution_Status_Result>
     {
@@ -406,7 +406,7 @@ namespace RennoNor.DNA.Common
     }
 
     /// <summary>
-    /// The auto surveillance VLAN (J12) for the selected switches, and the user-defined MACs to add
+    /// The auto surveillance VLAN for the selected switches, and the user-defined MACs to add
     /// to them.
     /// </summary>
     public class AutoSurveillanceVLAN : ExecuteParam<ASVExecution_StatusInfo>, IDataErrorInfo

@@ -4,8 +4,8 @@ using System.ComponentModel;
 namespace RennoNor.DNA.Common
 {
     /// <summary>
-    /// The basic settings of a CDP device (the CDP page of J4), sent as CDPSetBasicSettingData.
-    /// Addresses and numbers are held as the text the page edits.
+    /// The basic settings of a CDP device (the CDP page of the basic network settings), sent as
+    /// CDPSetBasicSettingData. Addresses and numbers are held as the text the page edits.
     /// </summary>
     public class CDPBasicConfigParam : INotifyPropertyChanged
     {
