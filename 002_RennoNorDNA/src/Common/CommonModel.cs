@@ -31,7 +31,7 @@ namespace RennoNor.DNA.Common
             set { _allTemplate = value; }
         }
 
-        public void CopyDetails(string mac, ObservableCollection<UserDefineMAC> obj)
+        public void CopyDetails(string mac, ObservableCollection<UserDefineMAC> details)
         {
             foreach (ASVTemplateInfo info in AllTemplate)
             {
@@ -40,7 +40,7 @@ namespace RennoNor.DNA.Common
                 // template matches.
                 if (info.DeviceMAC.ToString() == mac)
                 {
-                    info.CopyDetail(obj);
+                    info.CopyDetail(details);
                 }
             }
 
