@@ -291,7 +291,6 @@ namespace RennoNor.DNA.Common
             {
 
                 StringBuilder error = new StringBuilder();
-                PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(this);
                 // Any type other than MAC is treated as a vendor prefix (OUI) and checked with the
                 // OUI helpers.
                 if (this.UserDefineMACAddressType == UserDefineMACAddressTypeMode.MAC)
