@@ -31,7 +31,7 @@ namespace RennoNor.DNA.Common
             set { _allTemplate = value; }
         }
 
-        public void CopyDetails(string mac, ObservableCollection<UserDefineMAC> obj)
+        public void CopyDetails(string mac, ObservableCollection<UserDefineMAC> details)
         {
             foreach (ASVTemplateInfo info in AllTemplate)
             {
@@ -40,7 +40,7 @@ namespace RennoNor.DNA.Common
                 // template matches.
                 if (info.DeviceMAC.ToString() == mac)
                 {
-                    info.CopyDetail(obj);
+                    info.CopyDetail(details);
                 }
             }
 
@@ -291,7 +291,6 @@ namespace RennoNor.DNA.Common
             {
 
                 StringBuilder error = new StringBuilder();
-                PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(this);
                 // Any type other than MAC is treated as a vendor prefix (OUI) and checked with the
                 // OUI helpers.
                 if (this.UserDefineMACAddressType == UserDefineMACAddressTypeMode.MAC)
