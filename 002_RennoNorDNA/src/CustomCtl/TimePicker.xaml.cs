@@ -15,7 +15,7 @@ namespace RennoNor.DNA.CustomCtl
         /// Registered under the name "ValueStr"; every change, from a binding or XAML too, parses
         /// Hour, Minute and Second again.
         /// </summary>
-        public static readonly DependencyProperty ValueProperty =
+        public static readonly DependencyProperty ValueStrProperty =
           DependencyProperty.Register("ValueStr", typeof(string), typeof(TimePicker),
             new PropertyMetadata(null, (d, e) => ((TimePicker)d).SetValueNum()));
 
@@ -23,11 +23,11 @@ namespace RennoNor.DNA.CustomCtl
         {
             get
             {
-                return (string)GetValue(ValueProperty);
+                return (string)GetValue(ValueStrProperty);
             }
             set
             {
-                SetValue(ValueProperty, value);
+                SetValue(ValueStrProperty, value);
             }
         }
 
@@ -157,7 +157,7 @@ namespace RennoNor.DNA.CustomCtl
                     Second = newsec;
             }
             string str = GetStr(hour) + ":" + GetStr(minute) + ":" + GetStr(second);
-            SetValue(ValueProperty, str);
+            SetValue(ValueStrProperty, str);
         }
 
         private void DownButton_Click(object sender, RoutedEventArgs e)
@@ -188,7 +188,7 @@ namespace RennoNor.DNA.CustomCtl
                     Second = newsec;
             }
             string str = GetStr(hour) + ":" + GetStr(minute) + ":" + GetStr(second);
-            SetValue(ValueProperty, str);
+            SetValue(ValueStrProperty, str);
         }
 
 
