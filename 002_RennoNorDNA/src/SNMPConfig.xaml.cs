@@ -18,12 +18,12 @@ namespace RennoNor.DNA
         /// form.
         /// </summary>
         System.Timers.Timer OutTimeTimer = new System.Timers.Timer();
-        private readonly SNMPWizardViewModel _basicWizardViewModel;
+        private readonly SNMPWizardViewModel _snmpWizardViewModel;
         public SNMPConfig()
         {
             InitializeComponent();
             this.KeyDown+=new System.Windows.Input.KeyEventHandler(SNMPConfig_KeyUp);
-            _basicWizardViewModel = new SNMPWizardViewModel();
+            _snmpWizardViewModel = new SNMPWizardViewModel();
             var selectedInfo = DDPDeviceCaches.Single.GetSelectedDevice();
             // Subscribed before GetSNMPConfig is called, so a reply raised during that call is not
             // missed.
@@ -33,12 +33,12 @@ namespace RennoNor.DNA
                 LibManager.mSingle.GetSNMPConfig(item);
                 Execution_Status_Result info = new Execution_Status_Result(item.DeviceMAC, item.DeviceIP, item.ModelName, item.SerialNumber, item.IsDDPSupported, item.DDPVersion, item.DDPSubVersion);
                 info.CopyFunctions(item.OptionFunction);
-                _basicWizardViewModel.BasicConfig.ExecuteList.Add(info);
+                _snmpWizardViewModel.BasicConfig.ExecuteList.Add(info);
             }
 
-            _basicWizardViewModel.RequestClose += _basiWizardViewModel_RequestClose;
-            _basicWizardViewModel.RequestConfirm += _basicWizardViewModel_RequestConfirm;
-            DataContext = _basicWizardViewModel;
+            _snmpWizardViewModel.RequestClose += _snmpWizardViewModel_RequestClose;
+            _snmpWizardViewModel.RequestConfirm += _snmpWizardViewModel_RequestConfirm;
+            DataContext = _snmpWizardViewModel;
             LibManager.mSingle.ShowSettingResultEvent += new ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
         }
 
@@ -46,13 +46,13 @@ namespace RennoNor.DNA
         {
             Action<string, SNMPViewInfo> action = delegate(string _mac, SNMPViewInfo _snmp)
             {
-                if (_basicWizardViewModel.BasicConfig != null)
+                if (_snmpWizardViewModel.BasicConfig != null)
                 {
                     // Read values are applied only when one device is selected, since several
                     // devices could report different states.
-                    if(_basicWizardViewModel.BasicConfig.ExecuteList.Count  == 1)
+                    if(_snmpWizardViewModel.BasicConfig.ExecuteList.Count  == 1)
                     {
-                        _basicWizardViewModel.BasicConfig.SNMPState = _snmp.SNMPState;
+                        _snmpWizardViewModel.BasicConfig.SNMPState = _snmp.SNMPState;
                     }
                 }
             };
@@ -62,7 +62,7 @@ namespace RennoNor.DNA
         }
 
         #region Methods
-        void _basicWizardViewModel_RequestConfirm(object sender, EventArgs e)
+        void _snmpWizardViewModel_RequestConfirm(object sender, EventArgs e)
         {
             OutTimeTimer.Interval = 30 * 1000; //毫秒
             // Detached first, so a second confirm leaves one handler attached.
@@ -79,7 +79,7 @@ namespace RennoNor.DNA
                 // interval.
                 OutTimeTimer.Elapsed -= OutTimeTimer_Elapsed;
                 OutTimeTimer.Stop();
-                _basicWizardViewModel.BasicConfig.SimpleReset();
+                _snmpWizardViewModel.BasicConfig.SimpleReset();
             };
             this.Dispatcher.Invoke(action);
         }
@@ -96,13 +96,13 @@ namespace RennoNor.DNA
                 // Results for other commands share this event and are ignored.
                 if (info.Command == OPCodeType.SNMPConfiguration)
                 {
-                    _basicWizardViewModel.BasicConfig.ResetExecuteResult(info);
+                    _snmpWizardViewModel.BasicConfig.ResetExecuteResult(info);
                 }
             };
             this.Dispatcher.Invoke(action, result);
         }
 
-        private void _basiWizardViewModel_RequestClose(object sender, EventArgs e)
+        private void _snmpWizardViewModel_RequestClose(object sender, EventArgs e)
         {
             Action action = delegate()
             {
@@ -123,14 +123,14 @@ namespace RennoNor.DNA
         {
             // Closing asks for confirmation only on the last page while any device is still
             // executing; Cancel keeps the window open.
-            if (_basicWizardViewModel.IsOnLastPage)
+            if (_snmpWizardViewModel.IsOnLastPage)
             {
-                if (_basicWizardViewModel.BasicConfig != null)
+                if (_snmpWizardViewModel.BasicConfig != null)
                 {
-                    if(_basicWizardViewModel.BasicConfig.ExecuteList != null)
+                    if(_snmpWizardViewModel.BasicConfig.ExecuteList != null)
                     {
                         bool noneExecuting = true;
-                        foreach (var item in _basicWizardViewModel.BasicConfig.ExecuteList)
+                        foreach (var item in _snmpWizardViewModel.BasicConfig.ExecuteList)
                         {
                             if (item.IsExecuting)
                             {
@@ -155,8 +155,8 @@ namespace RennoNor.DNA
             // window. The new delegates match the subscribed ones because they wrap the same
             // method and instance.
             this.KeyDown -= SNMPConfig_KeyUp;
-            _basicWizardViewModel.RequestClose -= _basiWizardViewModel_RequestClose;
-            _basicWizardViewModel.RequestConfirm -= _basicWizardViewModel_RequestConfirm;
+            _snmpWizardViewModel.RequestClose -= _snmpWizardViewModel_RequestClose;
+            _snmpWizardViewModel.RequestConfirm -= _snmpWizardViewModel_RequestConfirm;
             LibManager.mSingle.ShowSettingResultEvent -= new ShowSettingResultHandler(mSingle_ShowSettingResultEvent);
             LibManager.mSingle.ShowSNMPConfigurationEvent -= new ShowSNMPConfigurationEventHandler(mSingle_ShowSNMPConfigurationEvent);
             if (OutTimeTimer != null)
